@@ -1,0 +1,26 @@
+using UnityEngine;
+
+public class LC_Stage_1_Run : LevelController
+{
+    public GameObject firstCameraPosition;
+    public override void MyStart()
+    {
+        ResetCamera();
+    }
+
+    void FixedUpdate()
+    {
+        if (levelIsStarted)
+        {
+            SV.KillPlayerIfOfScreen(100f, 100f, 1000f, 100f);
+        }
+    }
+
+    void ResetCamera()
+    {
+        CameraMover.me.MoveTo_Duration(firstCameraPosition.transform.position, 0f);
+
+    }
+
+
+}
