@@ -54,7 +54,7 @@ public class TimeFreeze_JumpTarget : MonoBehaviour
         {
             return false;
         }
-        if (_type == TackleTargetType.Collectable)
+        if (_type == TackleTargetType.Default)
         {
             return PlayerCollectables.me.HasCollectable(CollectableType.X1_TimeFreezer, 0);
         }
@@ -190,7 +190,7 @@ public class TimeFreeze_JumpTarget : MonoBehaviour
                 debugPositions.Add(path.corners[i]);
             }
         }
-        this.path = ((pathStatus == PathStatus.Okay) ? path : null);
+        this.path = ((pathStatus == PathStatus.Ok) ? path : null);
         return pathStatus;
     }
 }

@@ -19,7 +19,7 @@ public class UnlockBlock : MonoBehaviour
         
         if ((int)index > 10)
         {
-            if (index == 15)
+            if (index == 14)
             {
                 index = 6;
             }

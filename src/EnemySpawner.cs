@@ -160,7 +160,7 @@ public class EnemySpawner : MonoBehaviour
 		}
 		else
 		{
-			if (spawnCycle == SpawnCycle.Line || spawnCycle == SpawnCycle.Formation)
+			if (spawnCycle == SpawnCycle.AllAtOnce || spawnCycle == SpawnCycle.Formation)
 			{
 				Spawn();
 			}
@@ -501,11 +501,4 @@ public class EnemySpawnInfo
 			}
 		}
 	}
-}
-
-public enum SpawnCycle
-{
-	Line,
-	Formation,
-	Once
 }

@@ -5,7 +5,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using PolyNav;
 
 
 public class Enemy_AugenMiniBoss : Enemy_Caster

@@ -84,7 +84,7 @@ public class Kraftfeld : MonoBehaviour
             Vector2 force = -Physics2D.gravity * rb.gravityScale;
             Vector2 dir = Vector3.zero;
 
-            if (kraftfeldType == KraftfeldType.Lift) dir = transform.up;
+            if (kraftfeldType == KraftfeldType.Linear) dir = transform.up;
             else if(kraftfeldType == KraftfeldType.Radial)
             {
                 dir = (transform.position - rb.transform.position).normalized;

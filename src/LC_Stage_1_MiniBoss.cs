@@ -143,7 +143,7 @@ public class LC_Stage_1_MiniBoss : LevelController
 
     private void OnTriggerEnter2D(Collider2D coll)
     {
-        if (eventIsStarted || !PlayerMovement.me.gameObject == coll.gameObject) return;
+        if (eventIsStarted || PlayerMovement.me.gameObject != coll.gameObject) return;
 
         StartEvent();
 

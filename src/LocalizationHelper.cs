@@ -3,7 +3,7 @@ using UnityEngine.UI;
 
 public class LocalizationHelper : MonoBehaviour {
 
-	public StringType stringType = StringType.__;
+	public StringType stringType = StringType.None;
 	
 	private Text myText;
 	private bool addedToLocalizationChange = false;
@@ -22,7 +22,7 @@ public class LocalizationHelper : MonoBehaviour {
 	}
 
 	public void SetText() {
-		if (this.stringType == StringType.__
+		if (this.stringType == StringType.None
 			|| StringDatabase.me == null) {
 			return;
 		}

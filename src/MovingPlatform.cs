@@ -1,13 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 
-public enum PlatformType
-{
-    Default = 0,// Moves back and forth as long as the player is on the platform
-    Once,
-    Drop,// Platform is dropped from its last waypoint
-};
-
 public class MovingPlatform : MonoBehaviour
 {
     /// <summary>
@@ -228,7 +221,7 @@ public class MovingPlatform : MonoBehaviour
         if (wpIndex < 0 || wpIndex >= waypointPositions.Count)
         {
             // Default ping-pong platform
-            if (platformType == PlatformType.Default)
+            if (platformType == PlatformType.Loop)
             {
                 if (startOnPlayerLanding)
                 {

@@ -96,7 +96,7 @@ public class MusicFader : MonoBehaviour {
 		enableMusic = enable;
 		float vol = enable ? maxVol : 0;
 		allSources[(int)currentMusicType].volume = vol;
-		PlayerSaveHandler.me.ToggleMusic(this.enabled);
+		PlayerSaveHandler.me.ToggleMusic(enable);
 		PlayerSaveHandler.me.SaveGame();
 	}
 	void ToggleMusic(){

@@ -8,6 +8,7 @@ public enum SceneType {
 	MainMenu = 1,
 	Intro,
 	Outro,
+	TutorialLevel,
 	Prison = 10,
 	Stage_1_1 = 100,
 	Stage_1_2,

@@ -65,7 +65,7 @@ public class StringDatabase : MonoBehaviour {
 	}
 	
 	public string GetLocalizedText(StringType stringType, string currentString) {
-		if (stringType == StringType.__) {
+		if (stringType == StringType.None) {
 			return "?";
 		}
 
