@@ -50,8 +50,8 @@ public abstract class GameTest : IDisposable
 
     protected void Hold(string action, float seconds, float value = 1f)
     {
-        input.SetAxis(action, value);
         input.SetButton(action, true);
+        input.SetAxis(action, value);
         Engine.Run(seconds);
         input.SetAxis(action, 0f);
         input.SetButton(action, false);
