@@ -12,16 +12,13 @@ public class SceneController : MonoBehaviour
     private Dictionary<SceneType, string> sceneNames = new Dictionary<SceneType, string>();
 
     #region Methods - MonoBehaviors & Awake
+    // Kept across scenes with the GameController it lies under
     private void Awake()
     {
         if (me != null)
-        {
-            Destroy(gameObject);
             return;
-        }
 
         me = this;
-        DontDestroyOnLoad(this.gameObject);
     }
     #endregion
 
