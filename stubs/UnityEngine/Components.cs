@@ -58,7 +58,6 @@ namespace UnityEngine
         public void Play(string stateName, int layer, float normalizedTime) { lastPlayedState = stateName; }
         public void SetBool(string name, bool value) => parameters[name] = value;
         public void SetFloat(string name, float value) => parameters[name] = value;
-        public void SetInteger(string name, int value) => parameters[name] = value;
         public void SetTrigger(string name) => parameters[name] = true;
         public bool GetBool(string name) => parameters.TryGetValue(name, out object v) && v is bool b && b;
         public float GetFloat(string name) => parameters.TryGetValue(name, out object v) && v is float f ? f : 0f;
@@ -78,7 +77,7 @@ namespace UnityEngine
     }
 
     // Plays nothing; isPlaying is true after Play until the clip's length (divided by pitch) of unscaled time
-    // has passed, or until Stop, or forever while loop is set. Like Unity, audio does not follow Time.timeScale.
+    // has passed, or forever while loop is set. Like Unity, audio does not follow Time.timeScale.
     public class AudioSource : Behaviour
     {
         public AudioClip clip;
@@ -97,7 +96,6 @@ namespace UnityEngine
             }
         }
         public void Play() { playStart = Time.unscaledTimeD; }
-        public void Stop() { playStart = double.NaN; }
         internal override void AfterClone() { playStart = double.NaN; }
     }
 
