@@ -37,11 +37,13 @@ public abstract class GameTest : IDisposable
         Engine.Run(0.1f);
     }
 
-    // The game running in a level of the given scene, its intro done.
-    protected void StartLevel(SceneType scene = SceneType.Stage_1_1)
+    // The game running in a level of the given scene, its intro done; extras adds objects to the scene as it is built.
+    protected void StartLevel(SceneType scene = SceneType.Stage_1_1, Action extras = null)
     {
         World.Start();
         Engine.Run(0.1f);
+        if (extras != null)
+            Engine.RegisterScene(scene.ToString(), () => { World.BuildLevel(scene, World.NextScene(scene)); extras(); });
         SceneController.me.LoadScene(scene);
         Engine.Run(8f);
     }

@@ -8,17 +8,6 @@ public class PlayerTests : GameTest
 {
     static Transform player { get { return PlayerMovement.me.transform; } }
 
-    // The level Stage_1_1 with extra objects built into its scene, its intro done.
-    void Level(System.Action extras = null)
-    {
-        World.Start();
-        Engine.Run(0.1f);
-        if (extras != null)
-            Engine.RegisterScene("Stage_1_1", () => { World.BuildLevel(SceneType.Stage_1_1, SceneType.Stage_1_2); extras(); });
-        SceneController.me.LoadScene(SceneType.Stage_1_1);
-        Engine.Run(8f);
-    }
-
     // An inactive scene object with a box collider; the caller adds components and activates it.
     static GameObject Box(string name, float x, float y, float w = 1f, float h = 1f, bool trigger = false, string layer = "Default")
     {
@@ -93,7 +82,7 @@ public class PlayerTests : GameTest
     [Fact]
     public void Job06_PlayerRunsJumpsAndLands()
     {
-        Level();
+        StartLevel();
         Assert.True(PlayerMovement.me.isGrounded);
         Hold("Horizontal", 0.4f);
         Assert.InRange(player.position.x, 1.5f, 2.5f);
@@ -117,7 +106,7 @@ public class PlayerTests : GameTest
     [Fact]
     public void Job06_JumpCooldownAndCoyoteTime()
     {
-        Level();
+        StartLevel();
         Press("Jump");
         Engine.Run(0.06f);                          // still within coyote time, but the jump cools down
         Press("Jump");
@@ -142,7 +131,7 @@ public class PlayerTests : GameTest
     public void Job06_MovingPlatformCarriesPlayerAndResets()
     {
         MovingPlatform platform = null;
-        Level(() =>
+        StartLevel(extras: () =>
         {
             GameObject go = Box("Platform", -1f, 3f, 3f, 0.5f, false, "Floor");
             BoxCollider2D top = go.AddComponent<BoxCollider2D>();
@@ -184,7 +173,7 @@ public class PlayerTests : GameTest
     public void Job07_FreezeTimeDrawPathAndFlyHittingEnemies()
     {
         EnemyCharacter enemy = null;
-        Level(() => enemy = Enemy(-2f, 2f));
+        StartLevel(extras: () => enemy = Enemy(-2f, 2f));
         PlayerCharacter.me.crashDamage = 5f;        // the scene's value; the host leaves it at 0
         PlayerCollectables.me.AddCollectable(CollectableType.TimeFreezer, 1, false);
         Assert.True(World.Click("FreezeTime"));
@@ -214,7 +203,7 @@ public class PlayerTests : GameTest
     [Fact]
     public void Job07_EnergyDrainsEndsFreezeAndRegeneratesAfterCooldown()
     {
-        Level();
+        StartLevel();
         PlayerCollectables.me.AddCollectable(CollectableType.TimeFreezer, 1, false);
         World.Click("FreezeTime");
         Engine.Run(5f);
@@ -234,7 +223,7 @@ public class PlayerTests : GameTest
     [Fact]
     public void Job07_FreezeReasonsStack()
     {
-        Level();
+        StartLevel();
         PlayerCollectables.me.AddCollectable(CollectableType.TimeFreezer, 1, false);
         World.Click("FreezeTime");
         Engine.Frame();
@@ -271,7 +260,7 @@ public class PlayerTests : GameTest
     public void Job07_AntiTimeFreezeFieldBlocksThePath()
     {
         AntiTimeFreezeField field = null;
-        Level(() =>
+        StartLevel(extras: () =>
         {
             GameObject go = new GameObject("AntiTimeFreezeField");
             go.SetActive(false);
@@ -306,7 +295,7 @@ public class PlayerTests : GameTest
     public void Job07_X1TacklesOnlyTargetsWithinRadius()
     {
         TimeFreeze_JumpTarget near = null, far = null;
-        Level(() => { near = Target(4f, 3f); far = Target(-7.5f, 1f); });
+        StartLevel(extras: () => { near = Target(4f, 3f); far = Target(-7.5f, 1f); });
         PlayerCharacter.me.isBotdy = true;
         PlayerResources.me.SetCharacterValues();
         Pickup(CollectableType.X1_TimeFreezer);
@@ -353,7 +342,7 @@ public class PlayerTests : GameTest
     public void Job08_FireShootsPooledShotThatHitsEnemyAndReturns()
     {
         EnemyCharacter enemy = null;
-        Level(() => enemy = Enemy(4f, 1f));
+        StartLevel(extras: () => enemy = Enemy(4f, 1f));
         PlayerCollectables.me.AddCollectable(CollectableType.LaserPistol, 1, false);
         Point(enemy.transform.position);
         Press("Fire");
@@ -376,7 +365,7 @@ public class PlayerTests : GameTest
     public void Job08_UpgradedShotBouncesOffWallsAndExplodesOnCharacters()
     {
         EnemyCharacter enemy = null;
-        Level(() => { enemy = Enemy(-3f, 1f); Box("Wall", 4f, 2f, 1f, 4f, false, "Floor").SetActive(true); });
+        StartLevel(extras: () => { enemy = Enemy(-3f, 1f); Box("Wall", 4f, 2f, 1f, 4f, false, "Floor").SetActive(true); });
         PlayerCollectables.me.AddCollectable(CollectableType.LaserPistol, 1, false);
         PlayerCollectables.me.AddCollectable(CollectableType.ShotUpgrade, 1, false);
         Point(new Vector3(5f, 1f, 0f));
@@ -399,7 +388,7 @@ public class PlayerTests : GameTest
     [Fact]
     public void Job08_ShotsHitShotsAndShotKillerClearsEnemyShots()
     {
-        Level();
+        StartLevel();
         PlayerCollectables.me.AddCollectable(CollectableType.LaserPistol, 1, false);
         Shot incoming = EnemyShot(5f, 1f, Vector2.left, 1f, 0f, 5f);
         Point(new Vector3(5f, 1f, 0f));
@@ -420,7 +409,7 @@ public class PlayerTests : GameTest
     public void Job09_DamageDeathLifeLostAndRespawn()
     {
         EnemyCharacter enemy = null;
-        Level(() => enemy = Enemy(2f, 1f, 1f));
+        StartLevel(extras: () => enemy = Enemy(2f, 1f, 1f));
         UI_Resource bar = System.Array.Find(World.canvas.GetComponentsInChildren<UI_Resource>(), r => r.resourceType == ResourceType.HP);
         Assert.Equal("5", bar.valueText.text);
         Hold("Horizontal", 0.3f);                   // runs into the enemy: crash damage
@@ -456,7 +445,7 @@ public class PlayerTests : GameTest
     [Fact]
     public void Job09_GameOverShowsContinueButtonsUnlessPaid()
     {
-        Level();
+        StartLevel();
         PlayerResources.me.SetValue(ResourceType.Lives, 0f);
         PlayerCharacter.me.Kill();
         Engine.Run(7.5f);
@@ -484,7 +473,7 @@ public class PlayerTests : GameTest
     [Fact]
     public void Job10_CollectableTouchedByPlayerIsCollected()
     {
-        Level();
+        StartLevel();
         Assert.Equal(3f, Value(ResourceType.Lives));
         Hold("Horizontal", 1.2f);                   // the level's bonus life at x = 6
         Assert.Equal(1, PlayerCollectables.me.GetNCollectables(CollectableType.BonusLife));
@@ -498,7 +487,7 @@ public class PlayerTests : GameTest
     [Fact]
     public void Job10_FirstTimeMessageClosedWithOkayAndUpgrades()
     {
-        Level();
+        StartLevel();
         Pickup(CollectableType.LaserPistol);
         Assert.True(UI_Messages.me.messageBox.activeInHierarchy);
         Assert.Contains("Laser gun", World.VisibleTexts());
