@@ -24,7 +24,7 @@ public class AudioSpawn : PooledObject
     //
     private void Update()
     {
-        if (audioSource == null || audioSource.isPlaying)
+        if (audioSource.isPlaying)
         {
             return;
         }

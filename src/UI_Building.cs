@@ -10,8 +10,6 @@ public class UI_Building : MonoBehaviour
 	
 	public GameObject panel;
 	
-	public Building building { get; private set; }
-	
 	
 	
 	// == INITIALIZATION ==
@@ -26,7 +24,6 @@ public class UI_Building : MonoBehaviour
 	// == HANDLING ==
 	public void SpawnUI (bool show, Building _building)
 	{
-		this.building = show ? _building : null;
 		this.panel.SetActive (show);
 		
 		if (show)

@@ -75,15 +75,11 @@ public class UI_Positioning : MonoBehaviour
 	
 	public void ToggleButtonInteractable (int index, bool _on)
 	{
-		if (index < 0 || index >= this.buttons.Count) return;
-		
 		this.buttons[index].interactable = _on;
 	}
 	
 	private UI_Position GetSelected ()
 	{
-		if (this.uiPositions.Count == 0) return null;
-		
 		return this.uiPositions[this.selectedIndex % this.uiPositions.Count];
 	}
 	
@@ -93,12 +89,9 @@ public class UI_Positioning : MonoBehaviour
 	private void RefreshControls ()
 	{
 		UI_Position selected = this.GetSelected ();
-		if (selected != null)
-		{
-			this.xSlider.value = selected.x;
-			this.ySlider.value = selected.y;
-			this.scaleSlider.value = selected.scale;
-		}
+		this.xSlider.value = selected.x;
+		this.ySlider.value = selected.y;
+		this.scaleSlider.value = selected.scale;
 		this.volumeSlider.value = SoundController.me.GetMasterVolume ();
 		
 		this.RefreshTexts ();
@@ -117,12 +110,9 @@ public class UI_Positioning : MonoBehaviour
 			this.musicText.text = StringDatabase.me.GetLocalizedText (StringType.Button_Music_Inactive, "Music: Off");
 		
 		UI_Position selected = this.GetSelected ();
-		if (selected != null)
-		{
-			this.xText.text = StringDatabase.me.GetLocalizedText (StringType.Positioning_X, "X") + ": " + selected.x.ToString ("0.##");
-			this.yText.text = StringDatabase.me.GetLocalizedText (StringType.Positioning_Y, "Y") + ": " + selected.y.ToString ("0.##");
-			this.scaleText.text = StringDatabase.me.GetLocalizedText (StringType.Positioning_Scale, "Scale") + ": " + selected.scale.ToString ("0.##");
-		}
+		this.xText.text = StringDatabase.me.GetLocalizedText (StringType.Positioning_X, "X") + ": " + selected.x.ToString ("0.##");
+		this.yText.text = StringDatabase.me.GetLocalizedText (StringType.Positioning_Y, "Y") + ": " + selected.y.ToString ("0.##");
+		this.scaleText.text = StringDatabase.me.GetLocalizedText (StringType.Positioning_Scale, "Scale") + ": " + selected.scale.ToString ("0.##");
 		this.volumeText.text = StringDatabase.me.GetLocalizedText (StringType.Positioning_MusicVolume, "Volume") + ": " + Mathf.RoundToInt (SoundController.me.GetMasterVolume () * 100f) + "%";
 	}
 	
@@ -158,8 +148,6 @@ public class UI_Positioning : MonoBehaviour
 	public void Change_X (float value)
 	{
 		UI_Position selected = this.GetSelected ();
-		if (selected == null) return;
-		
 		selected.SetPosition (value, selected.y, selected.scale);
 		this.RefreshTexts ();
 	}
@@ -167,8 +155,6 @@ public class UI_Positioning : MonoBehaviour
 	public void Change_Y (float value)
 	{
 		UI_Position selected = this.GetSelected ();
-		if (selected == null) return;
-		
 		selected.SetPosition (selected.x, value, selected.scale);
 		this.RefreshTexts ();
 	}
@@ -176,8 +162,6 @@ public class UI_Positioning : MonoBehaviour
 	public void Change_Scale (float value)
 	{
 		UI_Position selected = this.GetSelected ();
-		if (selected == null) return;
-		
 		selected.SetPosition (selected.x, selected.y, value);
 		this.RefreshTexts ();
 	}

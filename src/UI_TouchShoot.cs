@@ -34,8 +34,6 @@ public class UI_TouchShoot : MonoBehaviour
 	
 	private void StartPress ()
 	{
-		if (Camera.main == null) return;
-		
 		float x = InputControl.me.GetFloat (ButtonName.Fire_X) * Screen.width;
 		float y = InputControl.me.GetFloat (ButtonName.Fire_Y) * Screen.height;
 		

@@ -673,16 +673,14 @@ public class WorldTests : GameTest
     [Fact]
     public void Job20_EnteringABuildingOpensItsPanel()
     {
-        Goldmine mine = null;
         Level<LevelController>((root, lc) =>
         {
-            mine = Box(Go("Goldmine", root, 3f, 1f), 1f, 2f, true).AddComponent<Goldmine>();
+            Goldmine mine = Box(Go("Goldmine", root, 3f, 1f), 1f, 2f, true).AddComponent<Goldmine>();
             mine.sound_Enter = AudioClip.Create("Enter", 0.5f);
         });
         Assert.False(UI_Building.me.panel.activeSelf);
         Hold("Horizontal", 0.5f);
         Assert.True(UI_Building.me.panel.activeSelf);
-        Assert.Same(mine, UI_Building.me.building);
         Vector3 p = PlayerMovement.me.transform.position;
         Hold("Horizontal", 0.5f);
         Assert.Equal(p.x, PlayerMovement.me.transform.position.x, 3);
