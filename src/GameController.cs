@@ -21,7 +21,7 @@ public class GameController : MonoBehaviour
     #region Methods - Set -----------------------------------------------
     public void ExitGame()
     {
-        PlayerSaveHandler.me.SaveGame(0);
+        PlayerSaveHandler.me.ActualSaveGame(true);
         Application.Quit();
     }
     #endregion

@@ -97,7 +97,7 @@ public class PlayerSaveHandler : MonoBehaviour
 		this.requiresSave = true;
 	}
 	
-	private void ActualSaveGame (bool force = false)
+	public void ActualSaveGame (bool force = false)
 	{
 		if (!this.requiresSave && !force) return;
 		

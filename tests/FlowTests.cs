@@ -41,8 +41,7 @@ public class FlowTests : GameTest
         Assert.Contains("Deutsch", World.VisibleTexts());
         Assert.Contains("Neues Spiel", World.VisibleTexts());
         Assert.True(World.Click("Quit"));
-        Assert.True(Engine.quit);
-        Engine.Frame();     // the save Quit asks for is made at the next fixed step
+        Assert.True(Engine.quit);     // no further frame runs: Quit itself wrote the save
 
         Restart();
         Engine.Run(3f);
