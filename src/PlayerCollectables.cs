@@ -127,6 +127,7 @@ public class PlayerCollectables : MonoBehaviour {
             string text = StringDatabase.me.GetLocalizedText(StringType.Found_ArmorUpgrade_Text_1, "Your armor has been upgraded.\nYou can take additional hits before being destroyed.");
             UI_Messages.me.SetMessage(title, text);
 
+            PlayerResources.me.SetCharacterValues();
             PlayerCharacter.me.RestoreFullHealth(false);
         }
         else if (collectableType == CollectableType.BonusLife) {

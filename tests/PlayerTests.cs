@@ -511,6 +511,7 @@ public class PlayerTests : GameTest
         Pickup(CollectableType.HPUp);
         World.Click("Okay");
         Assert.Equal(5.5f, PlayerResources.me.GetMaxValue(ResourceType.HP));
+        Assert.Equal(5.5f, PlayerCharacter.me.hp);     // the player's own limit raised and filled
         Pickup(CollectableType.TimeFreezer_EnergyUp);
         World.Click("Okay");
         Assert.Equal(105f, PlayerResources.me.GetMaxValue(ResourceType.TimeFreeze));
