@@ -65,6 +65,10 @@ public class PlayerCharacter : Character
         if (helper != null)
         {
             Character other = helper.myChar;
+            if (!CanHitCharacter(other))
+            {
+                return;
+            }
             AddHitCharacter(other);
             if (other.damageOnCrash)
             {

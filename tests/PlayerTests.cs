@@ -440,6 +440,12 @@ public class PlayerTests : GameTest
         Assert.False(PlayerEffects.me.lowDamageEffects[0].activeSelf);
         Assert.False(PlayerMovement.me.isFrozen);
         Assert.InRange(player.position.x, respawn.x - 0.1f, respawn.x + 0.1f);
+
+        GameObject part = Box("BodyPart", player.position.x + 0.95f, 1f, 1f, 1f, false, "Enemy");
+        part.AddComponent<ColliderHelper>().myChar = Enemy(-20f, 5f, 1f);
+        part.SetActive(true);
+        Engine.Run(0.4f);                           // an enemy's body part hurts once per 0.5 s, as its body does
+        Assert.Equal(4f, PlayerCharacter.me.hp);
     }
 
     [Fact]
