@@ -75,7 +75,10 @@ public class Enemy_WormBoss_P1 : Enemy_Caster
 
     public override void MyDie(bool isReset)
     {
-        LevelController.me.SetEventStep(1);
+        if (!isReset)
+        {
+            LevelController.me.SetEventStep(1);
+        }
 
         ShotKiller.me.KillAllEnemyShots();
     }

@@ -62,12 +62,12 @@ public class WorldTests : GameTest
         return points;
     }
 
-    static GameObject EnemyPrefab(string name, float hp = 2f, bool boss = false)
+    static GameObject EnemyPrefab(string name, float hp = 2f, bool boss = false, Type type = null)
     {
         GameObject e = Engine.CreatePrefab(name);
         Body(e, 1f, 1f, true);
         e.AddComponent<EnemyCharacter>().hp = hp;
-        Enemy_Base eb = e.AddComponent<Enemy_Base>();
+        Enemy_Base eb = (Enemy_Base)e.AddComponent(type ?? typeof(Enemy_Base));
         eb.wayPoints = new List<GameObject>();
         eb.isBoss = boss;
         return e;
@@ -316,6 +316,41 @@ public class WorldTests : GameTest
         Assert.True(lc.bossSpawner.hasSpawned);
         Assert.True(lc.fightActiveModels.activeSelf);
         Assert.False(lc.fightInactiveModels.activeSelf);
+    }
+
+    [Fact]
+    public void Job12_WormBossFirstPhaseWonLeadsIntoTheWormButNotWhenThePlayerDies()
+    {
+        LC_Stage_2_Boss lc = Level<LC_Stage_2_Boss>((root, l) =>
+        {
+            l.door_entrance = Door(root, -2f, true);
+            l.door_exit = Door(root, 14f, false);
+            l.ModelsP1 = Go("ModelsP1", root);
+            l.ModelsP2 = Go("ModelsP2", root);
+            l.smallHoles = new List<Animator>();
+            l.mainHole = Go("MainHole", root).AddComponent<Animator>();
+            l.wormModel = Go("Worm", root);
+            GameObject worm = EnemyPrefab("Worm", 2f, false, typeof(Enemy_WormBoss_P1));
+            worm.GetComponent<Enemy_WormBoss_P1>().allPatterns = new List<EnemyAttackPattern>();
+            l.P1_BossSpawner = Spawner(root, 3f, worm, SpawnCycle.AllAtOnce, Points(root, 8f, 3f));
+            l.P2_BossSpawner = Spawner(root, 30f, EnemyPrefab("Worm_P2"), SpawnCycle.AllAtOnce, Points(root, 8f, 3f));
+        }, SceneType.Stage_2_Boss);
+        Hold("Horizontal", 0.5f);
+        Assert.NotNull(lc.P1_BossSpawner.infos[0].myEnemy);
+        Assert.False(lc.door_entrance.isOpen);
+        PlayerCharacter.me.Kill();
+        Engine.Run(10f);
+        Assert.Equal(2f, PlayerResources.me.GetValue(ResourceType.Lives));
+        Assert.True(lc.door_entrance.isOpen);
+        Assert.False(lc.ModelsP2.activeSelf);
+        Assert.False(lc.P2_BossSpawner.hasSpawned);
+
+        Hold("Horizontal", 0.5f);
+        lc.P1_BossSpawner.infos[0].myEnemy.myChar.ChangeHP(-2f);
+        Engine.Run(7f);
+        Assert.True(lc.ModelsP2.activeSelf);
+        Assert.False(lc.ModelsP1.activeSelf);
+        Assert.True(lc.P2_BossSpawner.hasSpawned);
     }
 
     // == JOB 13: PUZZLE ELEMENTS ==
