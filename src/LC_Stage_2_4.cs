@@ -18,7 +18,7 @@ public class LC_Stage_2_4 : LevelController
     }
     void OpenDoor_2()
     {
-        StartCoroutine(RunOpenDoor(door_2, 2f, cameraPos_1));
+        StartCoroutine(RunOpenDoor(door_2, 2f, cameraPos_2));
     }
 
 

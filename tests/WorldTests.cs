@@ -353,6 +353,27 @@ public class WorldTests : GameTest
         Assert.True(lc.P2_BossSpawner.hasSpawned);
     }
 
+    [Fact]
+    public void Job12_Stage2_4SwitchOpensItsDoorWhileTheCameraShowsIt()
+    {
+        LC_Stage_2_4 lc = Level<LC_Stage_2_4>((root, l) =>
+        {
+            l.door_1 = Door(root, 20f, false);
+            l.switch_1 = Pressure(root, 22f);
+            l.cameraPos_1 = Go("CameraPos_1", root, 20f, 8f);
+            l.door_2 = Door(root, 8f, false);
+            l.switch_2 = Pressure(root, 3f);
+            l.cameraPos_2 = Go("CameraPos_2", root, 8f, 4f);
+        }, SceneType.Stage_2_4);
+        Hold("Horizontal", 0.5f);
+        Vector3 top = Vector3.zero;
+        for (int i = 0; i < 150; i++, Engine.Frame())
+            if (Camera.main.transform.position.y > top.y) top = Camera.main.transform.position;
+        Assert.Equal(new Vector3(8f, 4f, -CameraMover.me.camZOffset), top);    // the camera flew to door 2's view
+        Assert.True(lc.door_2.isOpen);
+        Assert.False(lc.door_1.isOpen);
+    }
+
     // == JOB 13: PUZZLE ELEMENTS ==
     static Switch_Pressure Pressure(GameObject parent, float x)
     {
