@@ -38,7 +38,7 @@ public class Enemy_TechBeastBoss : Enemy_Caster
 
         CameraEffects.me.StartGameEffect(true);
 
-        SwitchAttackPatterns(patternsP2);
+        SwitchAttackPatterns(ObjectPooler.globalPooler.AddPooledObjects(patternsP2));
 
         yield return new WaitForSeconds(1.5f);
 

@@ -354,6 +354,32 @@ public class WorldTests : GameTest
     }
 
     [Fact]
+    public void Job12_TechBeastShootsItsSecondPhasePatternsBelowHalfHP()
+    {
+        EnemySpawner spawner = null;
+        Level<LevelController>((root, lc) =>
+        {
+            GameObject prefab = EnemyPrefab("TechBeast", 10f, false, typeof(Enemy_TechBeastBoss));
+            Enemy_TechBeastBoss beast = prefab.GetComponent<Enemy_TechBeastBoss>();
+            beast.miniGunRotator = Go("Minigun", prefab).AddComponent<Rotator>();
+            beast.addAnimator = Go("Add", prefab).AddComponent<Animator>();
+            beast.activateInPhase2 = new List<GameObject>();
+            beast.deactivateInPhase2 = new List<GameObject>();
+            beast.nAttacksAtWP = 1;
+            beast.attackPauseDuration = 0.5f;
+            Func<int, EnemyAttackPattern> pattern = idx => new EnemyAttackPattern { shotPrefab = ShotPrefab("Shot" + idx, "EnemyShot"), shotSpawnPos = Points(root, 9f, 2f),
+                forbiddenWPs = new List<int>(), nAttacks = 1, shotSpeed = 10f, idx = idx, targetPlayer = idx == 2 };
+            beast.allPatterns = new List<EnemyAttackPattern> { pattern(0) };      // phase 1 shoots upwards, phase 2's minigun at the player
+            beast.patternsP2 = new List<EnemyAttackPattern> { pattern(2) };
+            spawner = Spawner(root, 3f, prefab, SpawnCycle.AllAtOnce, Points(root, 8f, 3f, 10f, 3f));
+        });
+        Hold("Horizontal", 0.5f);
+        spawner.infos[0].myEnemy.myChar.ChangeHP(-6f);
+        Engine.Run(3f);
+        Assert.True(PlayerCharacter.me.hp < 5f);
+    }
+
+    [Fact]
     public void Job12_Stage2_4SwitchOpensItsDoorWhileTheCameraShowsIt()
     {
         LC_Stage_2_4 lc = Level<LC_Stage_2_4>((root, l) =>
