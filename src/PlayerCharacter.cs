@@ -199,7 +199,7 @@ public class PlayerCharacter : Character
 
     private IEnumerator RunGameOver()
     {
-        MusicFader.me.StartFading(true);
+        MusicFader.me.StartFading(true, 1f, true, MusicType.Level);
         CameraEffects.me.ToggleGameOverEffect(true);
 
         yield return new WaitForSeconds(4.5f);

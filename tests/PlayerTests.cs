@@ -456,6 +456,7 @@ public class PlayerTests : GameTest
         PlayerCharacter.me.Kill();
         Engine.Run(7.5f);
         Assert.Equal(-1f, Value(ResourceType.Lives));
+        Assert.Equal(0f, MusicFader.me.allSources[(int)MusicType.Level].volume);
         Assert.True(UIStatic.me.gameOverButtons.activeInHierarchy);
         Assert.Contains("Continue?", World.VisibleTexts());
         Assert.True(World.Click("RestoreLives"));
