@@ -69,7 +69,8 @@ public class LevelController : MonoBehaviour {
 		// cutscene
 		this.levelIntroIsRunning = true;
 
-		// trigger other level initiation stuff
+		// trigger other level initiation stuff (what spawns in it is set up at once)
+		this.levelIsInitialized = true;
 		if (LevelController.OnInitializeLevel != null) {
 			LevelController.OnInitializeLevel();
 		}
@@ -90,8 +91,6 @@ public class LevelController : MonoBehaviour {
 
 		// update collectables
 		this.UpdateCollectableText();
-
-		this.levelIsInitialized = true;
 
 		// force update player's health, keys, etc
 		if (PlayerResources.me != null) {

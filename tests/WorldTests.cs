@@ -507,15 +507,17 @@ public class WorldTests : GameTest
         Level<LevelController>((root, lc) =>
         {
             first = Spawner(root, 3f, EnemyPrefab("Enemy", 1f), SpawnCycle.AllAtOnce, Points(root, 10f, 5f), Points(root, 11f, 5f));
-            second = Spawner(root, 3f, EnemyPrefab("Enemy", 1f), SpawnCycle.AllAtOnce, Points(root, 12f, 5f));
+            second = Spawner(root, 30f, EnemyPrefab("Enemy", 1f), SpawnCycle.AllAtOnce, Points(root, 12f, 5f, 14f, 5f));
+            second.spawnAutomatically = true;       // spawns as the level initializes, set up as a triggered spawn
             Switch_EnemyKill kill = Go("KillSwitch", root).AddComponent<Switch_EnemyKill>();
             kill.spawners = new List<EnemySpawner> { first, second };
             door = Door(root, 8f, false);
             door.mySwitches.Add(kill);
         });
+        Assert.Single(Living(second));
         Hold("Horizontal", 0.5f);
         Assert.Equal(2, Living(first).Count);
-        Assert.Single(Living(second));
+        Assert.NotEqual(new Vector3(12f, 5f, 0f), Living(second)[0].transform.position);   // moves along its waypoints
         Living(first)[0].myChar.ChangeHP(-1f);
         Engine.Run(1f);
         Assert.Single(Living(first));
