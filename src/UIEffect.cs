@@ -194,14 +194,14 @@ public class UIEffect : MonoBehaviour {
                     switchSprites[i].gameObject.SetActive(false);
                 }
             } 
-            // The index resets when it reaches Count-1, so with four sprites it cycles 0, 1, 2. In
-            // once mode switching stops right after index Count-2 has been shown.
+            // The index resets when it passes the last sprite, so with four sprites it cycles 0, 1, 2, 3.
+            // In once mode switching stops right after the last sprite has been shown.
             this.i++;
-            if (this.i == switchSprites.Count-1 && !switchSpritesOnce) {
+            if (this.i == switchSprites.Count && !switchSpritesOnce) {
                 this.i = 0;
                 return;
 
-            } else if (this.i == switchSprites.Count-1) {
+            } else if (this.i == switchSprites.Count) {
                 doSwitchSprites = false;
             } 
         }
