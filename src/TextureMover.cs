@@ -1,7 +1,7 @@
 /*
- * Scrolls the main texture of this object's renderer vertically over time, using the offsets read
- * at startup for the horizontal axis; the shifted offset is written to the shared main material
- * and then to every material on the renderer.
+ * Scrolls the main texture of this object's renderer over time, vertically or horizontally, from the
+ * offsets read at startup; the shifted offset is written to the shared main material and then to
+ * every material on the renderer.
  */
 using UnityEngine;
 
@@ -31,12 +31,12 @@ public class TextureMover : MonoBehaviour {
         offsetHoriz = nominalOffsetX;
         offsetVert = nominalOffsetY;
 
-        // The vertical offset comes straight from elapsed game time, so with speedVert 0.5 it
-        // reads 5 after ten seconds; the starting Y offset is dropped here.
-        offsetVert = Time.time * speedVert;
-
-        if (!isVertical) {
-            offsetHoriz = nominalOffsetY;
+        // The offset along the mover's axis moves on from its starting value with elapsed game time,
+        // so with speed 0.5 it has moved by 5 after ten seconds: Y at speedVert, X at speedHoriz.
+        if (isVertical) {
+            offsetVert += Time.time * speedVert;
+        } else {
+            offsetHoriz += Time.time * speedHoriz;
         }
 
         myRenderer.material.SetTextureOffset("_MainTex", new Vector2(offsetHoriz, offsetVert));

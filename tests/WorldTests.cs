@@ -753,6 +753,40 @@ public class WorldTests : GameTest
         Assert.Equal(1f, duration);
     }
 
+    [Fact]
+    public void Job16_UIEffectSwitchesThroughEverySpriteAndTextureMoverScrollsItsOwnAxis()
+    {
+        Func<bool, List<GameObject>> blink = once =>
+        {
+            UIEffect effect = Go("Blink", null).AddComponent<UIEffect>();
+            effect.switchSprites = new List<UnityEngine.UI.Image>();
+            for (int i = 0; i < 3; i++) effect.switchSprites.Add(Go("Sprite" + i, effect.gameObject).AddComponent<UnityEngine.UI.Image>());
+            effect.switchSpritesOnce = once;
+            effect.switchSpriteTime = 0f;
+            effect.doSwitchSprites = true;
+            return effect.switchSprites.ConvertAll(i => i.gameObject);
+        };
+        Func<bool, Material> mover = vertical =>
+        {
+            GameObject go = Go("Mover", null);
+            Material material = go.AddComponent<MeshRenderer>().material;
+            material.mainTextureOffset = new Vector2(0.25f, 0.75f);
+            TextureMover m = go.AddComponent<TextureMover>();
+            m.isVertical = vertical;
+            m.speedHoriz = 0.5f;
+            m.speedVert = 0.2f;
+            return material;
+        };
+        List<GameObject> looping = blink(false), once = blink(true);
+        Material horizontal = mover(false), upright = mover(true);
+        HashSet<int> shown = new HashSet<int>();
+        for (int f = 0; f < 40; f++, Engine.Frame()) shown.Add(looping.FindIndex(g => g.activeSelf));
+        Assert.Equal(new HashSet<int> { 0, 1, 2 }, shown);
+        Assert.Equal(new[] { false, false, true }, once.ConvertAll(g => g.activeSelf));    // once: stops on the last sprite
+        Assert.Equal(new Vector2(0.25f + Time.time * 0.5f, 0.75f), horizontal.mainTextureOffset);
+        Assert.Equal(new Vector2(0.25f, 0.75f + Time.time * 0.2f), upright.mainTextureOffset);
+    }
+
     // == JOB 20: BUILDINGS ==
     [Fact]
     public void Job20_EnteringABuildingOpensItsPanel()
