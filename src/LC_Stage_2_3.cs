@@ -14,9 +14,10 @@ public class LC_Stage_2_3 : LevelController
 
     public List<Brizzel> randBrizzler;
 
-    public override void MyAwake()
+    // The MovingPlatforms under platformMainGO's Platform_ children (LC_Stage_2_5 collects its own so too)
+    public static List<MovingPlatform> CollectPlatforms(GameObject platformMainGO)
     {
-        platforms = new List<MovingPlatform>();
+        List<MovingPlatform> platforms = new List<MovingPlatform>();
 
         for (int i = 0; i < platformMainGO.transform.childCount; i++)
         {
@@ -33,7 +34,12 @@ public class LC_Stage_2_3 : LevelController
                 }
             }
         }
+        return platforms;
+    }
 
+    public override void MyAwake()
+    {
+        platforms = CollectPlatforms(platformMainGO);
         spawners = new List<EnemySpawner>();
 
         for (int i = 0; i < spawnerMainGO.transform.childCount; i++)

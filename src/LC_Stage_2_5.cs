@@ -13,7 +13,7 @@ public class LC_Stage_2_5 : LevelController
 
     public override void MyAwake()
     {
-
+        platforms = LC_Stage_2_3.CollectPlatforms(platformMainGO);
     }
 
     public override void MyStart()
@@ -24,7 +24,13 @@ public class LC_Stage_2_5 : LevelController
 
     public void StartEvent()
     {
+        CameraMover.me.MoveTo_Duration(camPosition.transform.position, 6f);
 
+        foreach (MovingPlatform platform in platforms)
+        {
+            platform.ToggleActive(true);
+        }
+        Invoke("ActivateBrizzler", 5f);
     }
 
     void ActivateBrizzler()

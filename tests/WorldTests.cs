@@ -379,6 +379,18 @@ public class WorldTests : GameTest
         Assert.True(PlayerCharacter.me.hp < 5f);
     }
 
+    // runs the frames and gives the camera's highest position among them: where a flight up ended, seen in its last frame
+    static Vector3 HighestCamera(int frames)
+    {
+        Vector3 top = Vector3.zero;
+        for (int i = 0; i < frames; i++)
+        {
+            Engine.Frame();
+            if (Camera.main.transform.position.y > top.y) top = Camera.main.transform.position;
+        }
+        return top;
+    }
+
     [Fact]
     public void Job12_Stage2_4SwitchOpensItsDoorWhileTheCameraShowsIt()
     {
@@ -392,12 +404,40 @@ public class WorldTests : GameTest
             l.cameraPos_2 = Go("CameraPos_2", root, 8f, 4f);
         }, SceneType.Stage_2_4);
         Hold("Horizontal", 0.5f);
-        Vector3 top = Vector3.zero;
-        for (int i = 0; i < 150; i++, Engine.Frame())
-            if (Camera.main.transform.position.y > top.y) top = Camera.main.transform.position;
-        Assert.Equal(new Vector3(8f, 4f, -CameraMover.me.camZOffset), top);    // the camera flew to door 2's view
+        Assert.Equal(new Vector3(8f, 4f, -CameraMover.me.camZOffset), HighestCamera(150));    // it flew to door 2's view
         Assert.True(lc.door_2.isOpen);
         Assert.False(lc.door_1.isOpen);
+    }
+
+    static MovingPlatform Platform(GameObject parent, string name, float x, float y, float toX)
+    {
+        MovingPlatform platform = Box(Go(name, parent, x, y), 1f, 2f, true).AddComponent<MovingPlatform>();
+        platform.wayPoints = Points(parent, x, y, toX, y);
+        platform.startOnPlayerLanding = true;
+        platform.platformType = PlatformType.Once;
+        platform.antriebGOs = new List<GameObject>();
+        platform.potatoAntriebGOs = new List<GameObject>();
+        platform.linePrefabs = new List<GameObject>();
+        return platform;
+    }
+
+    [Fact]
+    public void Job12_Stage2_5StartPlatformSetsOffCameraPlatformsAndBrizzlers()
+    {
+        MovingPlatform moving = null;
+        LC_Stage_2_5 lc = Level<LC_Stage_2_5>((root, l) =>
+        {
+            l.startMovingPlatform = Platform(root, "StartPlatform", 3f, 1f, 5f);
+            l.platformMainGO = Go("Platforms", root);
+            moving = Platform(Go("Platform_1", l.platformMainGO), "MovingPlatform", 15f, 3f, 18f);
+            l.camPosition = Go("CamPosition", root, 12f, 6f);
+            l.randBrizzler = new List<Brizzel> { Brizzel(root, 22f) };
+        }, SceneType.Stage_2_5);
+        Assert.False(lc.randBrizzler[0].instaDeath.activeSelf);
+        Hold("Horizontal", 0.5f);
+        Assert.Equal(new Vector3(12f, 6f, -CameraMover.me.camZOffset), HighestCamera(350));
+        Assert.Equal(18f, moving.transform.position.x);
+        Assert.True(lc.randBrizzler[0].instaDeath.activeSelf);
     }
 
     // == JOB 13: PUZZLE ELEMENTS ==
