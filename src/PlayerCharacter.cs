@@ -65,6 +65,10 @@ public class PlayerCharacter : Character
         if (helper != null)
         {
             Character other = helper.myChar;
+            if (!CanHitCharacter(other))
+            {
+                return;
+            }
             AddHitCharacter(other);
             if (other.damageOnCrash)
             {
@@ -195,7 +199,7 @@ public class PlayerCharacter : Character
 
     private IEnumerator RunGameOver()
     {
-        MusicFader.me.StartFading(true);
+        MusicFader.me.StartFading(true, 1f, true, MusicType.Level);
         CameraEffects.me.ToggleGameOverEffect(true);
 
         yield return new WaitForSeconds(4.5f);

@@ -440,6 +440,12 @@ public class PlayerTests : GameTest
         Assert.False(PlayerEffects.me.lowDamageEffects[0].activeSelf);
         Assert.False(PlayerMovement.me.isFrozen);
         Assert.InRange(player.position.x, respawn.x - 0.1f, respawn.x + 0.1f);
+
+        GameObject part = Box("BodyPart", player.position.x + 0.95f, 1f, 1f, 1f, false, "Enemy");
+        part.AddComponent<ColliderHelper>().myChar = Enemy(-20f, 5f, 1f);
+        part.SetActive(true);
+        Engine.Run(0.4f);                           // an enemy's body part hurts once per 0.5 s, as its body does
+        Assert.Equal(4f, PlayerCharacter.me.hp);
     }
 
     [Fact]
@@ -450,6 +456,7 @@ public class PlayerTests : GameTest
         PlayerCharacter.me.Kill();
         Engine.Run(7.5f);
         Assert.Equal(-1f, Value(ResourceType.Lives));
+        Assert.Equal(0f, MusicFader.me.allSources[(int)MusicType.Level].volume);
         Assert.True(UIStatic.me.gameOverButtons.activeInHierarchy);
         Assert.Contains("Continue?", World.VisibleTexts());
         Assert.True(World.Click("RestoreLives"));
@@ -511,6 +518,7 @@ public class PlayerTests : GameTest
         Pickup(CollectableType.HPUp);
         World.Click("Okay");
         Assert.Equal(5.5f, PlayerResources.me.GetMaxValue(ResourceType.HP));
+        Assert.Equal(5.5f, PlayerCharacter.me.hp);     // the player's own limit raised and filled
         Pickup(CollectableType.TimeFreezer_EnergyUp);
         World.Click("Okay");
         Assert.Equal(105f, PlayerResources.me.GetMaxValue(ResourceType.TimeFreeze));

@@ -62,12 +62,12 @@ public class WorldTests : GameTest
         return points;
     }
 
-    static GameObject EnemyPrefab(string name, float hp = 2f, bool boss = false)
+    static GameObject EnemyPrefab(string name, float hp = 2f, bool boss = false, Type type = null)
     {
         GameObject e = Engine.CreatePrefab(name);
         Body(e, 1f, 1f, true);
         e.AddComponent<EnemyCharacter>().hp = hp;
-        Enemy_Base eb = e.AddComponent<Enemy_Base>();
+        Enemy_Base eb = (Enemy_Base)e.AddComponent(type ?? typeof(Enemy_Base));
         eb.wayPoints = new List<GameObject>();
         eb.isBoss = boss;
         return e;
@@ -318,6 +318,128 @@ public class WorldTests : GameTest
         Assert.False(lc.fightInactiveModels.activeSelf);
     }
 
+    [Fact]
+    public void Job12_WormBossFirstPhaseWonLeadsIntoTheWormButNotWhenThePlayerDies()
+    {
+        LC_Stage_2_Boss lc = Level<LC_Stage_2_Boss>((root, l) =>
+        {
+            l.door_entrance = Door(root, -2f, true);
+            l.door_exit = Door(root, 14f, false);
+            l.ModelsP1 = Go("ModelsP1", root);
+            l.ModelsP2 = Go("ModelsP2", root);
+            l.smallHoles = new List<Animator>();
+            l.mainHole = Go("MainHole", root).AddComponent<Animator>();
+            l.wormModel = Go("Worm", root);
+            GameObject worm = EnemyPrefab("Worm", 2f, false, typeof(Enemy_WormBoss_P1));
+            worm.GetComponent<Enemy_WormBoss_P1>().allPatterns = new List<EnemyAttackPattern>();
+            l.P1_BossSpawner = Spawner(root, 3f, worm, SpawnCycle.AllAtOnce, Points(root, 8f, 3f));
+            l.P2_BossSpawner = Spawner(root, 30f, EnemyPrefab("Worm_P2"), SpawnCycle.AllAtOnce, Points(root, 8f, 3f));
+        }, SceneType.Stage_2_Boss);
+        Hold("Horizontal", 0.5f);
+        Assert.NotNull(lc.P1_BossSpawner.infos[0].myEnemy);
+        Assert.False(lc.door_entrance.isOpen);
+        PlayerCharacter.me.Kill();
+        Engine.Run(10f);
+        Assert.Equal(2f, PlayerResources.me.GetValue(ResourceType.Lives));
+        Assert.True(lc.door_entrance.isOpen);
+        Assert.False(lc.ModelsP2.activeSelf);
+        Assert.False(lc.P2_BossSpawner.hasSpawned);
+
+        Hold("Horizontal", 0.5f);
+        lc.P1_BossSpawner.infos[0].myEnemy.myChar.ChangeHP(-2f);
+        Engine.Run(7f);
+        Assert.True(lc.ModelsP2.activeSelf);
+        Assert.False(lc.ModelsP1.activeSelf);
+        Assert.True(lc.P2_BossSpawner.hasSpawned);
+    }
+
+    [Fact]
+    public void Job12_TechBeastShootsItsSecondPhasePatternsBelowHalfHP()
+    {
+        EnemySpawner spawner = null;
+        Level<LevelController>((root, lc) =>
+        {
+            GameObject prefab = EnemyPrefab("TechBeast", 10f, false, typeof(Enemy_TechBeastBoss));
+            Enemy_TechBeastBoss beast = prefab.GetComponent<Enemy_TechBeastBoss>();
+            beast.miniGunRotator = Go("Minigun", prefab).AddComponent<Rotator>();
+            beast.addAnimator = Go("Add", prefab).AddComponent<Animator>();
+            beast.activateInPhase2 = new List<GameObject>();
+            beast.deactivateInPhase2 = new List<GameObject>();
+            beast.nAttacksAtWP = 1;
+            beast.attackPauseDuration = 0.5f;
+            Func<int, EnemyAttackPattern> pattern = idx => new EnemyAttackPattern { shotPrefab = ShotPrefab("Shot" + idx, "EnemyShot"), shotSpawnPos = Points(root, 9f, 2f),
+                forbiddenWPs = new List<int>(), nAttacks = 1, shotSpeed = 10f, idx = idx, targetPlayer = idx == 2 };
+            beast.allPatterns = new List<EnemyAttackPattern> { pattern(0) };      // phase 1 shoots upwards, phase 2's minigun at the player
+            beast.patternsP2 = new List<EnemyAttackPattern> { pattern(2) };
+            spawner = Spawner(root, 3f, prefab, SpawnCycle.AllAtOnce, Points(root, 8f, 3f, 10f, 3f));
+        });
+        Hold("Horizontal", 0.5f);
+        spawner.infos[0].myEnemy.myChar.ChangeHP(-6f);
+        Engine.Run(3f);
+        Assert.True(PlayerCharacter.me.hp < 5f);
+    }
+
+    // runs the frames and gives the camera's highest position among them: where a flight up ended, seen in its last frame
+    static Vector3 HighestCamera(int frames)
+    {
+        Vector3 top = Vector3.zero;
+        for (int i = 0; i < frames; i++)
+        {
+            Engine.Frame();
+            if (Camera.main.transform.position.y > top.y) top = Camera.main.transform.position;
+        }
+        return top;
+    }
+
+    [Fact]
+    public void Job12_Stage2_4SwitchOpensItsDoorWhileTheCameraShowsIt()
+    {
+        LC_Stage_2_4 lc = Level<LC_Stage_2_4>((root, l) =>
+        {
+            l.door_1 = Door(root, 20f, false);
+            l.switch_1 = Pressure(root, 22f);
+            l.cameraPos_1 = Go("CameraPos_1", root, 20f, 8f);
+            l.door_2 = Door(root, 8f, false);
+            l.switch_2 = Pressure(root, 3f);
+            l.cameraPos_2 = Go("CameraPos_2", root, 8f, 4f);
+        }, SceneType.Stage_2_4);
+        Hold("Horizontal", 0.5f);
+        Assert.Equal(new Vector3(8f, 4f, -CameraMover.me.camZOffset), HighestCamera(150));    // it flew to door 2's view
+        Assert.True(lc.door_2.isOpen);
+        Assert.False(lc.door_1.isOpen);
+    }
+
+    static MovingPlatform Platform(GameObject parent, string name, float x, float y, float toX)
+    {
+        MovingPlatform platform = Box(Go(name, parent, x, y), 1f, 2f, true).AddComponent<MovingPlatform>();
+        platform.wayPoints = Points(parent, x, y, toX, y);
+        platform.startOnPlayerLanding = true;
+        platform.platformType = PlatformType.Once;
+        platform.antriebGOs = new List<GameObject>();
+        platform.potatoAntriebGOs = new List<GameObject>();
+        platform.linePrefabs = new List<GameObject>();
+        return platform;
+    }
+
+    [Fact]
+    public void Job12_Stage2_5StartPlatformSetsOffCameraPlatformsAndBrizzlers()
+    {
+        MovingPlatform moving = null;
+        LC_Stage_2_5 lc = Level<LC_Stage_2_5>((root, l) =>
+        {
+            l.startMovingPlatform = Platform(root, "StartPlatform", 3f, 1f, 5f);
+            l.platformMainGO = Go("Platforms", root);
+            moving = Platform(Go("Platform_1", l.platformMainGO), "MovingPlatform", 15f, 3f, 18f);
+            l.camPosition = Go("CamPosition", root, 12f, 6f);
+            l.randBrizzler = new List<Brizzel> { Brizzel(root, 22f) };
+        }, SceneType.Stage_2_5);
+        Assert.False(lc.randBrizzler[0].instaDeath.activeSelf);
+        Hold("Horizontal", 0.5f);
+        Assert.Equal(new Vector3(12f, 6f, -CameraMover.me.camZOffset), HighestCamera(350));
+        Assert.Equal(18f, moving.transform.position.x);
+        Assert.True(lc.randBrizzler[0].instaDeath.activeSelf);
+    }
+
     // == JOB 13: PUZZLE ELEMENTS ==
     static Switch_Pressure Pressure(GameObject parent, float x)
     {
@@ -425,15 +547,17 @@ public class WorldTests : GameTest
         Level<LevelController>((root, lc) =>
         {
             first = Spawner(root, 3f, EnemyPrefab("Enemy", 1f), SpawnCycle.AllAtOnce, Points(root, 10f, 5f), Points(root, 11f, 5f));
-            second = Spawner(root, 3f, EnemyPrefab("Enemy", 1f), SpawnCycle.AllAtOnce, Points(root, 12f, 5f));
+            second = Spawner(root, 30f, EnemyPrefab("Enemy", 1f), SpawnCycle.AllAtOnce, Points(root, 12f, 5f, 14f, 5f));
+            second.spawnAutomatically = true;       // spawns as the level initializes, set up as a triggered spawn
             Switch_EnemyKill kill = Go("KillSwitch", root).AddComponent<Switch_EnemyKill>();
             kill.spawners = new List<EnemySpawner> { first, second };
             door = Door(root, 8f, false);
             door.mySwitches.Add(kill);
         });
+        Assert.Single(Living(second));
         Hold("Horizontal", 0.5f);
         Assert.Equal(2, Living(first).Count);
-        Assert.Single(Living(second));
+        Assert.NotEqual(new Vector3(12f, 5f, 0f), Living(second)[0].transform.position);   // moves along its waypoints
         Living(first)[0].myChar.ChangeHP(-1f);
         Engine.Run(1f);
         Assert.Single(Living(first));
@@ -667,6 +791,40 @@ public class WorldTests : GameTest
         Engine.Run(0.6f);
         Assert.Equal(1f, fader.color.a);
         Assert.Equal(1f, duration);
+    }
+
+    [Fact]
+    public void Job16_UIEffectSwitchesThroughEverySpriteAndTextureMoverScrollsItsOwnAxis()
+    {
+        Func<bool, List<GameObject>> blink = once =>
+        {
+            UIEffect effect = Go("Blink", null).AddComponent<UIEffect>();
+            effect.switchSprites = new List<UnityEngine.UI.Image>();
+            for (int i = 0; i < 3; i++) effect.switchSprites.Add(Go("Sprite" + i, effect.gameObject).AddComponent<UnityEngine.UI.Image>());
+            effect.switchSpritesOnce = once;
+            effect.switchSpriteTime = 0f;
+            effect.doSwitchSprites = true;
+            return effect.switchSprites.ConvertAll(i => i.gameObject);
+        };
+        Func<bool, Material> mover = vertical =>
+        {
+            GameObject go = Go("Mover", null);
+            Material material = go.AddComponent<MeshRenderer>().material;
+            material.mainTextureOffset = new Vector2(0.25f, 0.75f);
+            TextureMover m = go.AddComponent<TextureMover>();
+            m.isVertical = vertical;
+            m.speedHoriz = 0.5f;
+            m.speedVert = 0.2f;
+            return material;
+        };
+        List<GameObject> looping = blink(false), once = blink(true);
+        Material horizontal = mover(false), upright = mover(true);
+        HashSet<int> shown = new HashSet<int>();
+        for (int f = 0; f < 40; f++, Engine.Frame()) shown.Add(looping.FindIndex(g => g.activeSelf));
+        Assert.Equal(new HashSet<int> { 0, 1, 2 }, shown);
+        Assert.Equal(new[] { false, false, true }, once.ConvertAll(g => g.activeSelf));    // once: stops on the last sprite
+        Assert.Equal(new Vector2(0.25f + Time.time * 0.5f, 0.75f), horizontal.mainTextureOffset);
+        Assert.Equal(new Vector2(0.25f, 0.75f + Time.time * 0.2f), upright.mainTextureOffset);
     }
 
     // == JOB 20: BUILDINGS ==
