@@ -3,7 +3,8 @@
 //   wait <seconds>                      run the game for that long
 //   hold <Action> <seconds> [value]     hold a Rewired action (button, or axis at value, default 1) that long, then release
 //   pointer <x> <y>                     pointer at screen fractions (Fire_X/Fire_Y and the Rewired mouse)
-//   click <name>                        click a named UI button (see World.buttons; Stage<N>: N-th stage-select entry)
+//   touch <s> <x> <y> <dx> <dy> [...]   hold one or two touches that long, at pixels (x, y), each moving (dx, dy) a frame
+//   click <name>                        click a named UI button (see World.buttons; Stage<N>: N-th stage-select entry), then one frame
 //   texts                               print the UI texts shown
 //   # ...                               a comment
 // After each command one state line is printed; Debug.Log lines print as they happen.
@@ -68,6 +69,17 @@ public static class Program
                 input.SetAxis("Fire_Y", y);
                 ReInput.controllers.Mouse.screenPosition = new Vector2(x * Screen.width, y * Screen.height);
                 break;
+            case "touch":
+                Input.touches = new Touch[(w.Length - 2) / 4];
+                for (int i = 0; i < Input.touches.Length; i++)
+                    Input.touches[i] = new Touch { position = new Vector2(Number(w[4 * i + 2]), Number(w[4 * i + 3])), deltaPosition = new Vector2(Number(w[4 * i + 4]), Number(w[4 * i + 5])) };
+                for (float end = Time.unscaledTime + Number(w[1]) - 1e-4f; !Engine.quit && Time.unscaledTime < end;)
+                {
+                    Engine.Frame();
+                    for (int i = 0; i < Input.touches.Length; i++) Input.touches[i].position += Input.touches[i].deltaPosition;
+                }
+                Input.touches = new Touch[0];
+                break;
             case "click":
                 if (!World.Click(w[1])) Console.WriteLine("cannot click " + w[1] + ": not shown");
                 break;
@@ -80,15 +92,17 @@ public static class Program
         }
     }
 
-    // [<scene>] pos=(x, y) hp=a/b lives=n collectables=c/t msg="<message shown>"
+    // [<scene>] pos=(x, y) hp=a/b lives=n collectables=c/t msg="<message shown>", and while the map is shown map=(x, y) size=s
     static string State()
     {
         Vector3 p = PlayerMovement.me != null ? PlayerMovement.me.transform.position : Vector3.zero;
         PlayerResources r = PlayerResources.me;
         LevelController level = LevelController.me;
+        Camera map = MapCameraHandler.me != null ? MapCameraHandler.me.myCamera : null;
         return string.Format(CultureInfo.InvariantCulture, "[{0}] pos=({1:0.00}, {2:0.00}) hp={3:0.#}/{4:0.#} lives={5:0} collectables={6}/{7} msg={8}",
             SceneManager.GetActiveScene().name, p.x, p.y, r.GetValue(ResourceType.HP), r.GetMaxValue(ResourceType.HP), r.GetValue(ResourceType.Lives),
-            level != null ? level.nCollectablesCollected : 0, level != null ? level.nCollectablesTotal : 0, Quote(Message()));
+            level != null ? level.nCollectablesCollected : 0, level != null ? level.nCollectablesTotal : 0, Quote(Message()))
+            + (map != null && map.enabled ? string.Format(CultureInfo.InvariantCulture, " map=({0:0.00}, {1:0.00}) size={2:0.00}", map.transform.position.x, map.transform.position.y, map.orthographicSize) : "");
     }
 
     // the message box, else the big centred text and the floating texts shown

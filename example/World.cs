@@ -308,7 +308,9 @@ public static class World
         shot.tag = "PlayerShot";
         shot.layer = LayerMask.NameToLayer("PlayerShot");
         shot.AddComponent<Rigidbody2D>().gravityScale = 0f;
-        shot.AddComponent<CircleCollider2D>().radius = 0.1f;
+        CircleCollider2D collider = shot.AddComponent<CircleCollider2D>();
+        collider.radius = 0.1f;
+        if (bounce) collider.sharedMaterial = new PhysicsMaterial2D { bounciness = 1f };
         Shot s = bounce ? shot.AddComponent<Shot_Bounce>() : shot.AddComponent<Shot>();
         s.explosionGO = EffectPrefab(name + "_Explosion", AudioClip.Create(name + "_Explosion", 0.3f));
         s.models = new List<GameObject> { Child(shot, "Model"), Child(shot, "Model_Potato") };
@@ -401,6 +403,7 @@ public static class World
         mapCamera.orthographicSize = 15f;
         PinchZoom zoom = map.AddComponent<PinchZoom>();
         zoom.myCam = mapCamera;
+        zoom.camMoveSpeed = 1f;
         MapCameraHandler mapHandler = map.AddComponent<MapCameraHandler>();
         mapHandler.myCamera = mapCamera;
         mapHandler.zoomer = zoom;

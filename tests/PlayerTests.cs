@@ -365,24 +365,21 @@ public class PlayerTests : GameTest
     public void Job08_UpgradedShotBouncesOffWallsAndExplodesOnCharacters()
     {
         EnemyCharacter enemy = null;
-        StartLevel(extras: () => { enemy = Enemy(-3f, 1f); Box("Wall", 4f, 2f, 1f, 4f, false, "Floor").SetActive(true); });
+        StartLevel(extras: () => { enemy = Enemy(-3f, 5f); Box("Wall", 4f, 2f, 1f, 4f, false, "Floor").SetActive(true); });
         PlayerCollectables.me.AddCollectable(CollectableType.LaserPistol, 1, false);
         PlayerCollectables.me.AddCollectable(CollectableType.ShotUpgrade, 1, false);
-        Point(new Vector3(5f, 1f, 0f));
+        Point(new Vector3(5f, 3f, 0f));
         Press("Fire");
         Shot bouncing = Assert.Single(ActiveShots());
         Assert.IsType<Shot_Bounce>(bouncing);
-        Engine.Run(0.3f);                           // hit the wall and bounced
+        Vector2 fired = bouncing.GetComponent<Rigidbody2D>().velocity;
+        Engine.Run(0.2f);                           // off the wall, up and back over the player
+        Assert.Equal(new Vector2(-fired.x, fired.y), bouncing.GetComponent<Rigidbody2D>().velocity);
         Assert.True(bouncing.gameObject.activeSelf);
-
-        Point(enemy.transform.position);
-        Press("Fire");
-        Shot hit = ActiveShots().Find(s => s != bouncing);
-        Engine.Run(0.3f);
+        Engine.Run(0.3f);                           // into the enemy behind: explodes
         Assert.Equal(2f, enemy.hp);
-        Assert.False(hit.gameObject.activeSelf);
-        Engine.Run(1.5f);                           // its lifetime over, the bouncing shot explodes
         Assert.False(bouncing.gameObject.activeSelf);
+        Assert.Equal(5f, PlayerCharacter.me.hp);
     }
 
     [Fact]

@@ -459,17 +459,20 @@ public class WorldTests : GameTest
             button.catchCompanionCube = true;
             door = Door(root, 8f, false);
             door.mySwitches.Add(button);
-            foreach (float x in new[] { 5f, 10f })
+            foreach (float x in new[] { 2.5f, 10f })
             {
-                GameObject go = Go("Cube", root, x, 3f);
+                GameObject go = Go("Cube", root, x, 0.5f);
                 Body(go, 1f, 1f);
                 Box_Companion c = go.AddComponent<Box_Companion>();
                 c.activeBox = Go("Active", go);
                 c.passiveBox = Go("Passive", go);
-                if (x == 5f) cube = c; else other = go;
+                if (x == 2.5f) cube = c; else other = go;
             }
             Box(Go("Instadeath", root, 12f, 0.5f), 1f, 1f, true).AddComponent<Instadeath>();
         });
+        Assert.False(cube.isCaught);
+        Hold("Horizontal", 1f);                     // the player pushes the cube onto the switch
+        Engine.Run(2f);
         Assert.True(cube.isCaught);
         Assert.True(cube.isFrozen);
         Assert.True(button.activeGO.activeSelf);
@@ -606,6 +609,14 @@ public class WorldTests : GameTest
         Assert.False(Camera.main != null && Camera.main.enabled);
         Assert.True(area.model.activeSelf);
         Assert.False(UIStatic.me.defaultInterface.activeSelf);
+        Input.touches = new[] { new Touch { position = new Vector2(900f, 540f), deltaPosition = new Vector2(-10f, 0f) }, new Touch { position = new Vector2(1020f, 540f), deltaPosition = new Vector2(10f, 0f) } };
+        Engine.Run(0.2f);                           // two touches moving apart zoom in
+        Assert.Equal(10f, map.orthographicSize, 3);
+        float x = map.transform.position.x;
+        Input.touches = new[] { new Touch { position = new Vector2(900f, 540f), deltaPosition = new Vector2(30f, 0f) } };
+        Engine.Frame();                             // one moving touch pans
+        Assert.Equal(x - 1f, map.transform.position.x, 3);
+        Input.touches = new Touch[0];
         Vector3 p = PlayerMovement.me.transform.position;
         Hold("Horizontal", 0.5f);
         Assert.Equal(p, PlayerMovement.me.transform.position);

@@ -5,7 +5,7 @@
 //   Frame()                     one frame of 0.02 s: Start, FixedUpdate + physics step (only if timeScale > 0), Update,
 //                               coroutines and Invokes, LateUpdate, pending Destroys.
 //   Run(float seconds)          frames until that much unscaled time passed (at least one); stops when quit is set.
-//   Reset()                     forgets every object (no messages), clock, scenes, resources, layers, seed, quit.
+//   Reset()                     forgets every object (no messages), clock, scenes, resources, layers, seed, touches, quit.
 //   RegisterScene(name, build)  SceneManager.LoadScene(name) destroys the roots not kept by DontDestroyOnLoad, then calls build.
 //   RegisterResource(path, asset)  what Resources.Load(path) returns.
 //   CreatePrefab(name)          a GameObject kept out of the loop. Rule: an object belongs to a prefab while its topmost
@@ -60,6 +60,7 @@ namespace UnityEngine
             Random.InitState(0);
             LayerMask.ResetLayers();
             AudioListener.volume = 1f;
+            Input.touches = new Touch[0];
         }
 
         public static void Run(float seconds)
@@ -307,10 +308,12 @@ namespace UnityEngine
         public Vector2 position, deltaPosition;
     }
 
+    // touches: the ones the host or a test sets (a stand-in setter; Unity's is read-only), none after Reset
     public static class Input
     {
-        public static int touchCount => 0;
-        public static Touch GetTouch(int index) => throw new ArgumentException("Index out of bounds.");
+        public static Touch[] touches = new Touch[0];
+        public static int touchCount => touches.Length;
+        public static Touch GetTouch(int index) => touches[index];
     }
 
     public static class Resources

@@ -1,7 +1,8 @@
 // Stand-in for the Unity engine: 2D physics-lite. Every collider is an axis-aligned box (a circle or capsule
 // uses its bounding box, rotation is ignored). One step per frame: dynamic bodies get gravity and forces,
-// move by velocity and are pushed out of solid colliders; then overlap changes send the trigger/collision
-// messages. Casts sweep a box along a direction against the enabled colliders in a layer mask.
+// move by velocity and are pushed out of solid colliders (bouncing by their collider's sharedMaterial) or push
+// a dynamic body they run into; then overlap changes send the trigger/collision messages. Casts sweep a box
+// along a direction against the enabled colliders in a layer mask.
 using System;
 using System.Collections.Generic;
 
@@ -13,10 +14,16 @@ namespace UnityEngine
     [Flags]
     public enum RigidbodyConstraints2D { None = 0, FreezePositionX = 1, FreezePositionY = 2, FreezePosition = 3, FreezeRotation = 4, FreezeAll = 7 }
 
+    public class PhysicsMaterial2D : Object
+    {
+        public float bounciness;
+    }
+
     public class Collider2D : Behaviour
     {
         public Vector2 offset;
         public bool isTrigger;
+        public PhysicsMaterial2D sharedMaterial;
         internal virtual Vector2 Size(Vector3 scale) => new Vector2(Math.Abs(scale.x), Math.Abs(scale.y));
         public Bounds bounds
         {
@@ -161,7 +168,9 @@ namespace UnityEngine
         }
 
         // pushes a dynamic body out of the solid colliders it overlaps, deepest overlap first, along the axis of least
-        // penetration that is not frozen; against another dynamic body it moves half the way (the other does the rest)
+        // penetration that is not frozen; it leaves with its velocity part into the other reversed times its collider's
+        // bounciness (0: stopped). Against a dynamic body it moves half the way (the other does the rest), unless it runs
+        // into it: then it pushes that body out of the way (if nothing else is there), which takes its velocity part.
         static void PushOut(Rigidbody2D rb)
         {
             bool freeX = (rb.constraints & RigidbodyConstraints2D.FreezePositionX) == 0, freeY = (rb.constraints & RigidbodyConstraints2D.FreezePositionY) == 0;
@@ -178,29 +187,48 @@ namespace UnityEngine
                     Box ab = new Box(solid[i].bounds);
                     for (int j = 0; j < solid.Length; j++)
                     {
-                        Rigidbody2D other = solidRb[j];
-                        if (ReferenceEquals(other, rb)) continue;
-                        Overlap(ab, ReferenceEquals(other, null) ? solidBounds[j] : new Box(solid[j].bounds), out float ox, out float oy);
+                        if (ReferenceEquals(solidRb[j], rb)) continue;
+                        Overlap(ab, BoxOf(j), out float ox, out float oy);
                         if (ox > 1e-5f && oy > 1e-5f && ox * oy > bestArea) { bestArea = ox * oy; bestA = solid[i]; best = j; bx = ox; by = oy; }
                     }
                 }
                 if (best < 0) return;
                 Vector3 ca = bestA.bounds.center, cb = solid[best].bounds.center;
+                int k = freeX && (bx < by || !freeY) ? 0 : 1;
+                Vector2 n = Vector2.zero;
+                n[k] = ca[k] != cb[k] ? Math.Sign(ca[k] - cb[k]) : -Math.Sign(rb.velocity[k] == 0 ? 1 : rb.velocity[k]);
+                Vector2 depth = n * (k == 0 ? bx : by);
+                float into = Vector2.Dot(rb.velocity, n);
                 Rigidbody2D ob = solidRb[best];
-                float share = ob != null && ob.bodyType == RigidbodyType2D.Dynamic && ob.constraints != RigidbodyConstraints2D.FreezeAll ? 0.5f : 1f;
-                if (freeX && (bx < by || !freeY))
-                {
-                    float dir = ca.x != cb.x ? Math.Sign(ca.x - cb.x) : -Math.Sign(rb.velocity.x == 0 ? 1 : rb.velocity.x);
-                    rb.position += new Vector2(dir * bx * share, 0f);
-                    if (rb.velocity.x * dir < 0f) rb.velocity.x = 0f;
-                }
+                bool movable = ob != null && ob.bodyType == RigidbodyType2D.Dynamic && ob.constraints != RigidbodyConstraints2D.FreezeAll && Clear(ob, rb, -depth);
+                if (movable && into < 0f) { ob.position -= depth; ob.velocity[k] = rb.velocity[k]; }
                 else
                 {
-                    float dir = ca.y != cb.y ? Math.Sign(ca.y - cb.y) : -Math.Sign(rb.velocity.y == 0 ? 1 : rb.velocity.y);
-                    rb.position += new Vector2(0f, dir * by * share);
-                    if (rb.velocity.y * dir < 0f) rb.velocity.y = 0f;
+                    rb.position += depth * (movable ? 0.5f : 1f);
+                    if (into < 0f) rb.velocity -= n * into * (1f + (bestA.sharedMaterial != null ? bestA.sharedMaterial.bounciness : 0f));
                 }
             }
+        }
+
+        // a solid collider's box: kept for the step unless it has a body
+        static Box BoxOf(int j) => ReferenceEquals(solidRb[j], null) ? solidBounds[j] : new Box(solid[j].bounds);
+
+        // whether a body's solid colliders, moved by shift, overlap no solid collider but its own and the pusher's
+        static bool Clear(Rigidbody2D body, Rigidbody2D pusher, Vector2 shift)
+        {
+            for (int i = 0; i < solid.Length; i++)
+            {
+                if (!ReferenceEquals(solidRb[i], body)) continue;
+                Bounds b = solid[i].bounds;
+                b.center += (Vector3)shift;
+                for (int j = 0; j < solid.Length; j++)
+                {
+                    if (ReferenceEquals(solidRb[j], body) || ReferenceEquals(solidRb[j], pusher)) continue;
+                    Overlap(new Box(b), BoxOf(j), out float ox, out float oy);
+                    if (ox > 1e-5f && oy > 1e-5f) return false;
+                }
+            }
+            return true;
         }
 
         static void SendContactMessages()
