@@ -82,6 +82,7 @@ public static class Program
                 break;
             case "click":
                 if (!World.Click(w[1])) Console.WriteLine("cannot click " + w[1] + ": not shown");
+                Engine.Frame();     // Unity's UI takes one click a frame
                 break;
             case "texts":
                 Console.WriteLine("texts: " + string.Join(" ", World.VisibleTexts().Select(t => Quote(t))));

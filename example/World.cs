@@ -141,7 +141,7 @@ public static class World
         SpawnedUIItem item = go.AddComponent<SpawnedUIItem>();
         UIEffect effect = go.AddComponent<UIEffect>();
         if (withText) item.myText = effect.myText = go.AddComponent<Text>();
-        else effect.myImage = go.AddComponent<Image>();
+        else { effect.myImage = go.AddComponent<Image>(); effect.myImageColor = Color.white; }
         effect.fadeColor = true;
         effect.targetColor = Color.clear;
         go.AddComponent<TimedDestroy>().lifeTime = 3.5f;
@@ -254,6 +254,7 @@ public static class World
         p.AddComponent<Rigidbody2D>().constraints = RigidbodyConstraints2D.FreezeRotation;
         p.AddComponent<CapsuleCollider2D>().size = new Vector2(1f, 2f);
         PlayerCharacter character = p.AddComponent<PlayerCharacter>();
+        character.crashDamage = 5f;
         PlayerMovement movement = p.AddComponent<PlayerMovement>();
         PlayerShooter shooter = p.AddComponent<PlayerShooter>();
         PlayerEffects effects = p.AddComponent<PlayerEffects>();

@@ -174,7 +174,6 @@ public class PlayerTests : GameTest
     {
         EnemyCharacter enemy = null;
         StartLevel(extras: () => enemy = Enemy(-2f, 2f));
-        PlayerCharacter.me.crashDamage = 5f;        // the scene's value; the host leaves it at 0
         PlayerCollectables.me.AddCollectable(CollectableType.TimeFreezer, 1, false);
         Assert.True(World.Click("FreezeTime"));
         Engine.Run(1f);
@@ -429,7 +428,9 @@ public class PlayerTests : GameTest
         PlayerCharacter.me.ChangeHP(-2f);
         Assert.True(PlayerCharacter.me.isDead);
         Assert.True(PlayerMovement.me.isFrozen);
-        Engine.Run(6f);
+        Engine.Run(4f);                             // the lost-life image shows, fading out
+        Assert.Contains(UI_LifeLost.me.GetComponentsInChildren<UIEffect>(), e => e.myImage != null && e.myImage.color.a > 0.3f);
+        Engine.Run(2f);
         Assert.Equal(2f, Value(ResourceType.Lives));
         Assert.False(PlayerCharacter.me.isDead);
         Assert.Equal(5f, PlayerCharacter.me.hp);
