@@ -15,7 +15,7 @@ namespace UnityEngine
     {
         static readonly Dictionary<Type, FieldInfo[]> fieldCache = new Dictionary<Type, FieldInfo[]>();
 
-        internal static Object Clone(Object original, Transform parent, bool worldSpace, Vector3 pos, Quaternion rot, bool placed)
+        internal static Object Clone(Object original, Vector3 pos, Quaternion rot, bool placed)
         {
             if (original == null) throw new ArgumentException("The Object you want to instantiate is null.");
             GameObject src = original as GameObject ?? (original as Component)?.gameObject;
@@ -25,13 +25,7 @@ namespace UnityEngine
             foreach (var kv in map)
                 if (kv.Key is Component c) CopyFields(c, (Component)kv.Value, map);
             Transform t = root.transform, st = src.transform;
-            if (parent != null)
-            {
-                t._parent = parent; parent.children.Add(t);
-                if (placed) { t.position = pos; t.rotation = rot; }
-                else if (worldSpace) { t.position = st.position; t.rotation = st.rotation; }
-            }
-            else { t._localPosition = placed ? pos : st.position; t._localRotation = placed ? rot : st.rotation; }
+            t._localPosition = placed ? pos : st.position; t._localRotation = placed ? rot : st.rotation;
             root.name = src.name + "(Clone)";
             Engine.Refresh(root);
             return original is GameObject ? root : (Object)map[original];

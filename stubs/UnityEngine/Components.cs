@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine: Camera (orthographic projection on the fixed Screen size) and the components
-// that only hold state here: Animator, AudioSource, AudioClip, AudioListener, LineRenderer, ParticleSystem,
-// Renderer/SpriteRenderer/MeshRenderer, Material, WindZone. Nothing is drawn or heard.
+// that only hold state (or only take calls) here: Animator, AudioSource, AudioClip, AudioListener, LineRenderer,
+// ParticleSystem, Renderer, Material, WindZone. Nothing is drawn or heard.
 using System;
 using System.Collections.Generic;
 
@@ -48,20 +48,14 @@ namespace UnityEngine
         public Vector3 ScreenToWorldPoint(Vector3 s) => ViewportToWorldPoint(new Vector3(s.x / Screen.width, s.y / Screen.height, s.z));
     }
 
-    // Keeps parameters and the last played state (lastPlayedState, a stand-in member); no animation is evaluated.
+    // Takes the calls; no animation is evaluated and nothing reads the parameters back.
     public class Animator : Behaviour
     {
-        Dictionary<string, object> parameters = new Dictionary<string, object>();
-        public string lastPlayedState { get; private set; }
-        public void Play(string stateName) => Play(stateName, -1, float.NegativeInfinity);
-        public void Play(string stateName, int layer) => Play(stateName, layer, float.NegativeInfinity);
-        public void Play(string stateName, int layer, float normalizedTime) { lastPlayedState = stateName; }
-        public void SetBool(string name, bool value) => parameters[name] = value;
-        public void SetFloat(string name, float value) => parameters[name] = value;
-        public void SetTrigger(string name) => parameters[name] = true;
-        public bool GetBool(string name) => parameters.TryGetValue(name, out object v) && v is bool b && b;
-        public float GetFloat(string name) => parameters.TryGetValue(name, out object v) && v is float f ? f : 0f;
-        internal override void AfterClone() { parameters = new Dictionary<string, object>(parameters); }
+        public void Play(string stateName) { }
+        public void Play(string stateName, int layer) { }
+        public void Play(string stateName, int layer, float normalizedTime) { }
+        public void SetBool(string name, bool value) { }
+        public void SetFloat(string name, float value) { }
     }
 
     public class AudioClip : Object
@@ -126,27 +120,17 @@ namespace UnityEngine
     {
         bool _enabled = true;
         public bool enabled { get => _enabled; set => _enabled = value; }
-        Material[] _materials = { new Material() };
-        public Material material { get => _materials.Length > 0 ? _materials[0] : null; set { if (_materials.Length == 0) _materials = new Material[1]; _materials[0] = value; } }
-        public Material[] materials { get => _materials; set => _materials = value ?? new Material[0]; }
-        internal override void AfterClone()
-        {
-            var copy = new Material[_materials.Length];
-            for (int i = 0; i < copy.Length; i++) copy[i] = _materials[i] == null ? null : (Material)_materials[i].CopyAsset();
-            _materials = copy;
-        }
+        Material _material = new Material();
+        public Material material => _material;
+        public Material[] materials => new[] { _material };
+        internal override void AfterClone() { _material = (Material)_material.CopyAsset(); }
     }
-
-    public class SpriteRenderer : Renderer { }
-
-    public class MeshRenderer : Renderer { }
 
     public class Material : Object
     {
         Dictionary<string, Vector2> offsets = new Dictionary<string, Vector2>();
-        public Vector2 mainTextureOffset { get => GetTextureOffset("_MainTex"); set => SetTextureOffset("_MainTex", value); }
+        public Vector2 mainTextureOffset => offsets.TryGetValue("_MainTex", out Vector2 v) ? v : Vector2.zero;
         public void SetTextureOffset(string name, Vector2 value) { offsets = new Dictionary<string, Vector2>(offsets) { [name] = value }; }
-        Vector2 GetTextureOffset(string name) => offsets.TryGetValue(name, out Vector2 v) ? v : Vector2.zero;
     }
 
     public class WindZone : Component { }

@@ -8,7 +8,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum ForceMode2D { Force, Impulse }
     public enum RigidbodyType2D { Dynamic, Kinematic, Static }
     public enum CapsuleDirection2D { Vertical, Horizontal }
     [Flags]
@@ -70,7 +69,7 @@ namespace UnityEngine
         public float gravityScale = 1f;
         public RigidbodyType2D bodyType;
         public RigidbodyConstraints2D constraints;
-        internal Vector2 force, impulse;
+        internal Vector2 force;
 
         public bool isKinematic { get => bodyType == RigidbodyType2D.Kinematic; set => bodyType = value ? RigidbodyType2D.Kinematic : RigidbodyType2D.Dynamic; }
         public Vector2 position
@@ -78,16 +77,14 @@ namespace UnityEngine
             get => transform.position;
             set { Vector3 p = transform.position; transform.position = new Vector3(value.x, value.y, p.z); }
         }
-        public void AddForce(Vector2 f) => AddForce(f, ForceMode2D.Force);
-        public void AddForce(Vector2 f, ForceMode2D mode) { if (mode == ForceMode2D.Force) force += f; else impulse += f; }
+        public void AddForce(Vector2 f) { force += f; }
         internal bool Active => !destroyed && gameObject.IsLive;
-        internal override void AfterClone() { force = impulse = Vector2.zero; }
+        internal override void AfterClone() { force = Vector2.zero; }
     }
 
     public class Collision2D
     {
         public Collider2D collider { get; internal set; }
-        public Rigidbody2D rigidbody { get; internal set; }
         public GameObject gameObject => collider.gameObject;
     }
 
@@ -95,7 +92,6 @@ namespace UnityEngine
     {
         public Collider2D collider { get; internal set; }
         public Vector2 point { get; internal set; }
-        public Vector2 normal { get; internal set; }
         public float distance { get; internal set; }
     }
 
@@ -151,9 +147,9 @@ namespace UnityEngine
                 if (rb.bodyType == RigidbodyType2D.Dynamic)
                 {
                     float m = rb.mass > 0f ? rb.mass : 1f;
-                    rb.velocity += (gravity * rb.gravityScale + rb.force / m) * dt + rb.impulse / m;
+                    rb.velocity += (gravity * rb.gravityScale + rb.force / m) * dt;
                 }
-                rb.force = rb.impulse = Vector2.zero;
+                rb.force = Vector2.zero;
                 if ((rb.constraints & RigidbodyConstraints2D.FreezePositionX) != 0) rb.velocity.x = 0f;
                 if ((rb.constraints & RigidbodyConstraints2D.FreezePositionY) != 0) rb.velocity.y = 0f;
                 Vector2 move = rb.velocity * dt;
@@ -273,7 +269,7 @@ namespace UnityEngine
         static void Deliver(Collider2D self, Collider2D other, bool trigger, string msg)
         {
             if (self.destroyed || !self.gameObject.IsLive) return;
-            object arg = trigger ? other : new Collision2D { collider = other, rigidbody = other.attachedRigidbody };
+            object arg = trigger ? other : new Collision2D { collider = other };
             GameObject go = self.gameObject;
             Engine.SendMessage(go, msg, arg);
             Rigidbody2D body = self.attachedRigidbody;
@@ -301,21 +297,18 @@ namespace UnityEngine
                 Bounds b = col.bounds;
                 Vector2 lo = (Vector2)b.min - ext, hi = (Vector2)b.max + ext;
                 float tIn = 0f, tOut = distance;
-                int axis = -1;
                 bool miss = false;
                 for (int k = 0; k < 2 && !miss; k++)
                 {
                     if (Math.Abs(d[k]) < 1e-9f) { miss = o[k] < lo[k] || o[k] > hi[k]; continue; }
                     float t1 = (lo[k] - o[k]) / d[k], t2 = (hi[k] - o[k]) / d[k];
                     if (t1 > t2) (t1, t2) = (t2, t1);
-                    if (t1 > tIn) { tIn = t1; axis = k; }
+                    tIn = Math.Max(tIn, t1);
                     tOut = Math.Min(tOut, t2);
                     miss = tIn > tOut;
                 }
                 if (miss) continue;
-                Vector2 normal = axis < 0 ? -d : axis == 0 ? new Vector2(-Math.Sign(d.x), 0f) : new Vector2(0f, -Math.Sign(d.y));
-                Vector2 at = o + d * tIn;
-                hits.Add(new RaycastHit2D { collider = col, distance = tIn, normal = normal, point = b.ClosestPoint(at) });
+                hits.Add(new RaycastHit2D { collider = col, distance = tIn, point = b.ClosestPoint(o + d * tIn) });
             }
             hits.Sort((x, y) => x.distance.CompareTo(y.distance));
             return hits.ToArray();
