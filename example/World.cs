@@ -141,7 +141,7 @@ public static class World
         SpawnedUIItem item = go.AddComponent<SpawnedUIItem>();
         UIEffect effect = go.AddComponent<UIEffect>();
         if (withText) item.myText = effect.myText = go.AddComponent<Text>();
-        else effect.myImage = go.AddComponent<Image>();
+        else { effect.myImage = go.AddComponent<Image>(); effect.myImageColor = Color.white; }
         effect.fadeColor = true;
         effect.targetColor = Color.clear;
         go.AddComponent<TimedDestroy>().lifeTime = 3.5f;
@@ -254,6 +254,7 @@ public static class World
         p.AddComponent<Rigidbody2D>().constraints = RigidbodyConstraints2D.FreezeRotation;
         p.AddComponent<CapsuleCollider2D>().size = new Vector2(1f, 2f);
         PlayerCharacter character = p.AddComponent<PlayerCharacter>();
+        character.crashDamage = 5f;
         PlayerMovement movement = p.AddComponent<PlayerMovement>();
         PlayerShooter shooter = p.AddComponent<PlayerShooter>();
         PlayerEffects effects = p.AddComponent<PlayerEffects>();
@@ -308,7 +309,9 @@ public static class World
         shot.tag = "PlayerShot";
         shot.layer = LayerMask.NameToLayer("PlayerShot");
         shot.AddComponent<Rigidbody2D>().gravityScale = 0f;
-        shot.AddComponent<CircleCollider2D>().radius = 0.1f;
+        CircleCollider2D collider = shot.AddComponent<CircleCollider2D>();
+        collider.radius = 0.1f;
+        if (bounce) collider.sharedMaterial = new PhysicsMaterial2D { bounciness = 1f };
         Shot s = bounce ? shot.AddComponent<Shot_Bounce>() : shot.AddComponent<Shot>();
         s.explosionGO = EffectPrefab(name + "_Explosion", AudioClip.Create(name + "_Explosion", 0.3f));
         s.models = new List<GameObject> { Child(shot, "Model"), Child(shot, "Model_Potato") };
@@ -401,6 +404,7 @@ public static class World
         mapCamera.orthographicSize = 15f;
         PinchZoom zoom = map.AddComponent<PinchZoom>();
         zoom.myCam = mapCamera;
+        zoom.camMoveSpeed = 1f;
         MapCameraHandler mapHandler = map.AddComponent<MapCameraHandler>();
         mapHandler.myCamera = mapCamera;
         mapHandler.zoomer = zoom;

@@ -1,22 +1,28 @@
 // Stand-in for the Unity engine: 2D physics-lite. Every collider is an axis-aligned box (a circle or capsule
 // uses its bounding box, rotation is ignored). One step per frame: dynamic bodies get gravity and forces,
-// move by velocity and are pushed out of solid colliders; then overlap changes send the trigger/collision
-// messages. Casts sweep a box along a direction against the enabled colliders in a layer mask.
+// move by velocity and are pushed out of solid colliders (bouncing by their collider's sharedMaterial) or push
+// a dynamic body they run into; then overlap changes send the trigger/collision messages. Casts sweep a box
+// along a direction against the enabled colliders in a layer mask.
 using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum ForceMode2D { Force, Impulse }
     public enum RigidbodyType2D { Dynamic, Kinematic, Static }
     public enum CapsuleDirection2D { Vertical, Horizontal }
     [Flags]
     public enum RigidbodyConstraints2D { None = 0, FreezePositionX = 1, FreezePositionY = 2, FreezePosition = 3, FreezeRotation = 4, FreezeAll = 7 }
 
+    public class PhysicsMaterial2D : Object
+    {
+        public float bounciness;
+    }
+
     public class Collider2D : Behaviour
     {
         public Vector2 offset;
         public bool isTrigger;
+        public PhysicsMaterial2D sharedMaterial;
         internal virtual Vector2 Size(Vector3 scale) => new Vector2(Math.Abs(scale.x), Math.Abs(scale.y));
         public Bounds bounds
         {
@@ -63,7 +69,7 @@ namespace UnityEngine
         public float gravityScale = 1f;
         public RigidbodyType2D bodyType;
         public RigidbodyConstraints2D constraints;
-        internal Vector2 force, impulse;
+        internal Vector2 force;
 
         public bool isKinematic { get => bodyType == RigidbodyType2D.Kinematic; set => bodyType = value ? RigidbodyType2D.Kinematic : RigidbodyType2D.Dynamic; }
         public Vector2 position
@@ -71,16 +77,14 @@ namespace UnityEngine
             get => transform.position;
             set { Vector3 p = transform.position; transform.position = new Vector3(value.x, value.y, p.z); }
         }
-        public void AddForce(Vector2 f) => AddForce(f, ForceMode2D.Force);
-        public void AddForce(Vector2 f, ForceMode2D mode) { if (mode == ForceMode2D.Force) force += f; else impulse += f; }
+        public void AddForce(Vector2 f) { force += f; }
         internal bool Active => !destroyed && gameObject.IsLive;
-        internal override void AfterClone() { force = impulse = Vector2.zero; }
+        internal override void AfterClone() { force = Vector2.zero; }
     }
 
     public class Collision2D
     {
         public Collider2D collider { get; internal set; }
-        public Rigidbody2D rigidbody { get; internal set; }
         public GameObject gameObject => collider.gameObject;
     }
 
@@ -88,7 +92,6 @@ namespace UnityEngine
     {
         public Collider2D collider { get; internal set; }
         public Vector2 point { get; internal set; }
-        public Vector2 normal { get; internal set; }
         public float distance { get; internal set; }
     }
 
@@ -144,9 +147,9 @@ namespace UnityEngine
                 if (rb.bodyType == RigidbodyType2D.Dynamic)
                 {
                     float m = rb.mass > 0f ? rb.mass : 1f;
-                    rb.velocity += (gravity * rb.gravityScale + rb.force / m) * dt + rb.impulse / m;
+                    rb.velocity += (gravity * rb.gravityScale + rb.force / m) * dt;
                 }
-                rb.force = rb.impulse = Vector2.zero;
+                rb.force = Vector2.zero;
                 if ((rb.constraints & RigidbodyConstraints2D.FreezePositionX) != 0) rb.velocity.x = 0f;
                 if ((rb.constraints & RigidbodyConstraints2D.FreezePositionY) != 0) rb.velocity.y = 0f;
                 Vector2 move = rb.velocity * dt;
@@ -161,7 +164,9 @@ namespace UnityEngine
         }
 
         // pushes a dynamic body out of the solid colliders it overlaps, deepest overlap first, along the axis of least
-        // penetration that is not frozen; against another dynamic body it moves half the way (the other does the rest)
+        // penetration that is not frozen; it leaves with its velocity part into the other reversed times its collider's
+        // bounciness (0: stopped). Against a dynamic body it moves half the way (the other does the rest), unless it runs
+        // into it: then it pushes that body out of the way (if nothing else is there), which takes its velocity part.
         static void PushOut(Rigidbody2D rb)
         {
             bool freeX = (rb.constraints & RigidbodyConstraints2D.FreezePositionX) == 0, freeY = (rb.constraints & RigidbodyConstraints2D.FreezePositionY) == 0;
@@ -178,29 +183,48 @@ namespace UnityEngine
                     Box ab = new Box(solid[i].bounds);
                     for (int j = 0; j < solid.Length; j++)
                     {
-                        Rigidbody2D other = solidRb[j];
-                        if (ReferenceEquals(other, rb)) continue;
-                        Overlap(ab, ReferenceEquals(other, null) ? solidBounds[j] : new Box(solid[j].bounds), out float ox, out float oy);
+                        if (ReferenceEquals(solidRb[j], rb)) continue;
+                        Overlap(ab, BoxOf(j), out float ox, out float oy);
                         if (ox > 1e-5f && oy > 1e-5f && ox * oy > bestArea) { bestArea = ox * oy; bestA = solid[i]; best = j; bx = ox; by = oy; }
                     }
                 }
                 if (best < 0) return;
                 Vector3 ca = bestA.bounds.center, cb = solid[best].bounds.center;
+                int k = freeX && (bx < by || !freeY) ? 0 : 1;
+                Vector2 n = Vector2.zero;
+                n[k] = ca[k] != cb[k] ? Math.Sign(ca[k] - cb[k]) : -Math.Sign(rb.velocity[k] == 0 ? 1 : rb.velocity[k]);
+                Vector2 depth = n * (k == 0 ? bx : by);
+                float into = Vector2.Dot(rb.velocity, n);
                 Rigidbody2D ob = solidRb[best];
-                float share = ob != null && ob.bodyType == RigidbodyType2D.Dynamic && ob.constraints != RigidbodyConstraints2D.FreezeAll ? 0.5f : 1f;
-                if (freeX && (bx < by || !freeY))
-                {
-                    float dir = ca.x != cb.x ? Math.Sign(ca.x - cb.x) : -Math.Sign(rb.velocity.x == 0 ? 1 : rb.velocity.x);
-                    rb.position += new Vector2(dir * bx * share, 0f);
-                    if (rb.velocity.x * dir < 0f) rb.velocity.x = 0f;
-                }
+                bool movable = ob != null && ob.bodyType == RigidbodyType2D.Dynamic && ob.constraints != RigidbodyConstraints2D.FreezeAll && Clear(ob, rb, -depth);
+                if (movable && into < 0f) { ob.position -= depth; ob.velocity[k] = rb.velocity[k]; }
                 else
                 {
-                    float dir = ca.y != cb.y ? Math.Sign(ca.y - cb.y) : -Math.Sign(rb.velocity.y == 0 ? 1 : rb.velocity.y);
-                    rb.position += new Vector2(0f, dir * by * share);
-                    if (rb.velocity.y * dir < 0f) rb.velocity.y = 0f;
+                    rb.position += depth * (movable ? 0.5f : 1f);
+                    if (into < 0f) rb.velocity -= n * into * (1f + (bestA.sharedMaterial != null ? bestA.sharedMaterial.bounciness : 0f));
                 }
             }
+        }
+
+        // a solid collider's box: kept for the step unless it has a body
+        static Box BoxOf(int j) => ReferenceEquals(solidRb[j], null) ? solidBounds[j] : new Box(solid[j].bounds);
+
+        // whether a body's solid colliders, moved by shift, overlap no solid collider but its own and the pusher's
+        static bool Clear(Rigidbody2D body, Rigidbody2D pusher, Vector2 shift)
+        {
+            for (int i = 0; i < solid.Length; i++)
+            {
+                if (!ReferenceEquals(solidRb[i], body)) continue;
+                Bounds b = solid[i].bounds;
+                b.center += (Vector3)shift;
+                for (int j = 0; j < solid.Length; j++)
+                {
+                    if (ReferenceEquals(solidRb[j], body) || ReferenceEquals(solidRb[j], pusher)) continue;
+                    Overlap(new Box(b), BoxOf(j), out float ox, out float oy);
+                    if (ox > 1e-5f && oy > 1e-5f) return false;
+                }
+            }
+            return true;
         }
 
         static void SendContactMessages()
@@ -245,7 +269,7 @@ namespace UnityEngine
         static void Deliver(Collider2D self, Collider2D other, bool trigger, string msg)
         {
             if (self.destroyed || !self.gameObject.IsLive) return;
-            object arg = trigger ? other : new Collision2D { collider = other, rigidbody = other.attachedRigidbody };
+            object arg = trigger ? other : new Collision2D { collider = other };
             GameObject go = self.gameObject;
             Engine.SendMessage(go, msg, arg);
             Rigidbody2D body = self.attachedRigidbody;
@@ -273,21 +297,18 @@ namespace UnityEngine
                 Bounds b = col.bounds;
                 Vector2 lo = (Vector2)b.min - ext, hi = (Vector2)b.max + ext;
                 float tIn = 0f, tOut = distance;
-                int axis = -1;
                 bool miss = false;
                 for (int k = 0; k < 2 && !miss; k++)
                 {
                     if (Math.Abs(d[k]) < 1e-9f) { miss = o[k] < lo[k] || o[k] > hi[k]; continue; }
                     float t1 = (lo[k] - o[k]) / d[k], t2 = (hi[k] - o[k]) / d[k];
                     if (t1 > t2) (t1, t2) = (t2, t1);
-                    if (t1 > tIn) { tIn = t1; axis = k; }
+                    tIn = Math.Max(tIn, t1);
                     tOut = Math.Min(tOut, t2);
                     miss = tIn > tOut;
                 }
                 if (miss) continue;
-                Vector2 normal = axis < 0 ? -d : axis == 0 ? new Vector2(-Math.Sign(d.x), 0f) : new Vector2(0f, -Math.Sign(d.y));
-                Vector2 at = o + d * tIn;
-                hits.Add(new RaycastHit2D { collider = col, distance = tIn, normal = normal, point = b.ClosestPoint(at) });
+                hits.Add(new RaycastHit2D { collider = col, distance = tIn, point = b.ClosestPoint(o + d * tIn) });
             }
             hits.Sort((x, y) => x.distance.CompareTo(y.distance));
             return hits.ToArray();
