@@ -820,8 +820,8 @@ public class WorldTests : GameTest
         Func<bool, Material> mover = vertical =>
         {
             GameObject go = Go("Mover", null);
-            Material material = go.AddComponent<MeshRenderer>().material;
-            material.mainTextureOffset = new Vector2(0.25f, 0.75f);
+            Material material = go.AddComponent<Renderer>().material;
+            material.SetTextureOffset("_MainTex", new Vector2(0.25f, 0.75f));
             TextureMover m = go.AddComponent<TextureMover>();
             m.isVertical = vertical;
             m.speedHoriz = 0.5f;
