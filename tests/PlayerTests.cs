@@ -386,11 +386,11 @@ public class PlayerTests : GameTest
     {
         StartLevel();
         PlayerCollectables.me.AddCollectable(CollectableType.LaserPistol, 1, false);
-        Shot incoming = EnemyShot(5f, 1f, Vector2.left, 1f, 0f, 5f);
-        Point(new Vector3(5f, 1f, 0f));
+        Shot incoming = EnemyShot(8f, 1f, Vector2.left, 1f, 4f, 5f);
+        Point(new Vector3(8f, 1f, 0f));
         Press("Fire");
         Shot mine = Assert.Single(ActiveShots().FindAll(s => s != incoming));
-        Engine.Run(0.3f);
+        Engine.Run(0.3f);                           // head-on, both moving
         Assert.False(mine.gameObject.activeSelf);   // its HP used up by the other shot's damage
         Assert.True(incoming != null);              // 1 of 5 HP lost
 

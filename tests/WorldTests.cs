@@ -595,6 +595,10 @@ public class WorldTests : GameTest
             Box(Go("Instadeath", root, 12f, 0.5f), 1f, 1f, true).AddComponent<Instadeath>();
         });
         Assert.False(cube.isCaught);
+        Hold("Horizontal", 0.45f);                  // a push, then the cube stays where it was left
+        float pushed = cube.transform.position.x;
+        Engine.Run(1f);
+        Assert.Equal(pushed, cube.transform.position.x, 3);
         Hold("Horizontal", 1f);                     // the player pushes the cube onto the switch
         Engine.Run(2f);
         Assert.True(cube.isCaught);

@@ -166,7 +166,7 @@ namespace UnityEngine
         // pushes a dynamic body out of the solid colliders it overlaps, deepest overlap first, along the axis of least
         // penetration that is not frozen; it leaves with its velocity part into the other reversed times its collider's
         // bounciness (0: stopped). Against a dynamic body it moves half the way (the other does the rest), unless it runs
-        // into it: then it pushes that body out of the way (if nothing else is there), which takes its velocity part.
+        // into it: then it pushes that body out of the way (if nothing else is there), which keeps its own velocity.
         static void PushOut(Rigidbody2D rb)
         {
             bool freeX = (rb.constraints & RigidbodyConstraints2D.FreezePositionX) == 0, freeY = (rb.constraints & RigidbodyConstraints2D.FreezePositionY) == 0;
@@ -197,7 +197,7 @@ namespace UnityEngine
                 float into = Vector2.Dot(rb.velocity, n);
                 Rigidbody2D ob = solidRb[best];
                 bool movable = ob != null && ob.bodyType == RigidbodyType2D.Dynamic && ob.constraints != RigidbodyConstraints2D.FreezeAll && Clear(ob, rb, -depth);
-                if (movable && into < 0f) { ob.position -= depth; ob.velocity[k] = rb.velocity[k]; }
+                if (movable && into < 0f) ob.position -= depth;
                 else
                 {
                     rb.position += depth * (movable ? 0.5f : 1f);
