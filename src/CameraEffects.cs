@@ -33,6 +33,8 @@ public class CameraEffects : MonoBehaviour {
 	public GameObject lostLifeUIEffect;
 	public GameObject restoreLifesUIEffect;
 
+	private Coroutine gameOverEffect;
+
 	void Awake () {
 		// A second instance returns before touching anything, which leaves the first as the
 		// singleton and its own overlays untouched.
@@ -151,8 +153,10 @@ public class CameraEffects : MonoBehaviour {
 	}
 	public void ToggleGameOverEffect(bool show = true){
 		Debug.Log ("ToggleGameOverEffect: " + show);
-		// Runs as a coroutine on this object, so deactivating the object stops a running sequence.
-		StartCoroutine(RunGameOverEffect(show));
+		// Runs as a coroutine on this object, so deactivating the object stops a running sequence,
+		// as does the next toggle.
+		if (gameOverEffect != null) StopCoroutine(gameOverEffect);
+		gameOverEffect = StartCoroutine(RunGameOverEffect(show));
 	}
 	IEnumerator RunGameOverEffect(bool show = true){
 		if (show == true) {

@@ -107,6 +107,7 @@ public class CameraMover : MonoBehaviour
 		{
 			isZooming = false;
 			currentZoom = endzoom;
+			myCam.orthographicSize = currentZoom;
 			return 0;
 		}
 		else
@@ -211,6 +212,7 @@ public class CameraMover : MonoBehaviour
 				blockReasons.Remove(s);
 			}
 		}
+		isBlocked = blockReasons.Count > 0;
 	}
 
 	public bool IsBlocked(string reason = "")
@@ -238,6 +240,7 @@ public class CameraMover : MonoBehaviour
 		}
 		//Movement Variables
 		isMoving = true;
+		moveToPlayer = false;
 		hasFixedPosition = false;
 		currentDuration = 0f;
 		startPos = transform.position;
@@ -280,6 +283,7 @@ public class CameraMover : MonoBehaviour
 		{
 			//movement variables
 			isMoving = true;
+			moveToPlayer = false;
 
 			//blocking
 			if (block != "")

@@ -69,6 +69,12 @@ public class EnemySpawner : MonoBehaviour
 		{
 			PlayerCharacter.OnPlayerDeath += ResetSpawnEvent;
 		}
+
+		//connections waiting for the unfreeze
+		if (waitForUnfreeze)
+		{
+			TimeFreezer.OnUnFreezeTime += UpdateConnections;
+		}
 	}
 
 	private void OnDisable()
@@ -79,6 +85,8 @@ public class EnemySpawner : MonoBehaviour
 		{
 			PlayerCharacter.OnPlayerDeath -= ResetSpawnEvent;
 		}
+
+		TimeFreezer.OnUnFreezeTime -= UpdateConnections;
 	}
 
 	private void Initialize()
@@ -329,6 +337,7 @@ public class EnemySpawner : MonoBehaviour
 		}
 		else
 		{
+			TimeFreezer.OnUnFreezeTime -= UpdateConnections;
 			waitForUnfreeze = true;
 			TimeFreezer.OnUnFreezeTime += UpdateConnections;
 		}

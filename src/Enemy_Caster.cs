@@ -165,7 +165,7 @@ public class Enemy_Caster : Enemy_Base
                 continue;
             }
 
-            if (i % (pattern.shotSpawnPos.Count) - 1 == 0)
+            if (i > 0 && i % pattern.shotSpawnPos.Count == 0)
             {
                 yield return new WaitForSeconds(pattern.attackIntervalDuration);
             }

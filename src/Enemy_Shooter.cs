@@ -101,7 +101,7 @@ public class Enemy_Shooter : MonoBehaviour
                 yield break;
             }
 
-            if (i % (pattern.shotSpawnPos.Count) - 1 == 0)
+            if (i > 0 && i % pattern.shotSpawnPos.Count == 0)
             {
                 yield return new WaitForSeconds(pattern.attackIntervalDuration);
             }

@@ -95,6 +95,7 @@ public class LC_Stage_2_3 : LevelController
     public void ResetEvent()
     {
         CameraMover.me.Reset();
+        CancelInvoke();
         ToggleBrizzler(false);
 
     }

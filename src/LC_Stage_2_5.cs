@@ -56,6 +56,7 @@ public class LC_Stage_2_5 : LevelController
     public void ResetEvent()
     {
         CameraMover.me.Reset();
+        CancelInvoke();
         ToggleBrizzler(false);
 
     }

@@ -63,7 +63,7 @@ public class MusicFader : MonoBehaviour {
 		fadeOut = _fadeOut;
 		if (_duration == 0) {
 			isFading = false;
-			currentVol = fadeOut == true ? maxVol : 0;
+			currentVol = fadeOut == true ? 0 : maxVol;
 			allSources[(int)mt].volume = currentVol;
 			return 0;
 		}

@@ -94,6 +94,11 @@ public class PinchZoom : MonoBehaviour
 			newSize = Mathf.Clamp(newSize, 1, this.maxFieldOfView);
 			
 			this.myCam.fieldOfView = newSize;
+
+			// boundary
+			float multV = (newSize - minFieldOfView) / (this.maxFieldOfView - this.minFieldOfView);
+			this.boundary = Vector3.Lerp (this.boundingPos, Vector3.zero, multV);
+			this.SetCameraPosition (Vector2.zero);
 		}
 	}
 	

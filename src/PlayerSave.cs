@@ -109,8 +109,8 @@ public class PlayerSave : PlayerSave_Ananas
                 byte[] data = System.Convert.FromBase64String(txt);
                 MemoryStream dSerialized = new MemoryStream(data);
 
-                // Deserialize the objects into a new list
-                playerSave = (PlayerSaveType)new BinaryFormatter().Deserialize(dSerialized);
+                // Deserialize the objects into a new list, letting in only the types a save holds
+                playerSave = (PlayerSaveType)new BinaryFormatter { Binder = new SaveBinder() }.Deserialize(dSerialized);
             }
             catch (Exception e)
             {
@@ -121,6 +121,43 @@ public class PlayerSave : PlayerSave_Ananas
         }
 
         return playerSave;
+    }
+
+    // Binds the save's own classes and enums, and lists, dictionaries, arrays and primitives of them; any other type
+    // named in the file stops the read.
+    private class SaveBinder : System.Runtime.Serialization.SerializationBinder
+    {
+        public override Type BindToType(string assemblyName, string typeName)
+        {
+            Type type = Type.GetType(typeName + ", " + assemblyName);
+
+            if (type == null || !IsSaveType(type))
+            {
+                throw new System.Runtime.Serialization.SerializationException("Type not allowed in a save: " + typeName);
+            }
+
+            return type;
+        }
+
+        private static bool IsSaveType(Type type)
+        {
+            if (type.IsArray)
+            {
+                return IsSaveType(type.GetElementType());
+            }
+
+            if (type.IsGenericType)
+            {
+                Type definition = type.GetGenericTypeDefinition();
+                bool isCollection = definition == typeof(List<>) || definition == typeof(Dictionary<,>) || definition == typeof(KeyValuePair<,>)
+                    || definition.Namespace == "System.Collections.Generic" && definition.Name.EndsWith("EqualityComparer`1");
+
+                return isCollection && Array.TrueForAll(type.GetGenericArguments(), IsSaveType);
+            }
+
+            return type.IsPrimitive || type == typeof(string)
+                || type.Assembly == typeof(PlayerSave).Assembly && (type.IsEnum || typeof(PlayerSave_Base).IsAssignableFrom(type));
+        }
     }
 
     public static string GetSavePath(string _mySaveType = "", string _charname = "")

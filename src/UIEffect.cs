@@ -2,7 +2,7 @@
  * Drives one-shot and repeating effects on a UI Text or Image: colour fades, radial fills, scale
  * pulses and cycling through a list of sprite images. Start reads the inspector flags and launches
  * the matching scale coroutine, and it records whether a text or image is assigned. LateUpdate
- * then advances any fade or fill from a shared start time in unscaled seconds. FixedUpdate steps
+ * then advances any fade or fill from its start time in unscaled seconds. FixedUpdate steps
  * the sprite cycle. The public methods start fades, fills or the target pulse later on. Fades run
  * on unscaled time, but the scale coroutines wait in scaled time, so a paused timescale freezes
  * only the pulses.
@@ -31,6 +31,7 @@ public class UIEffect : MonoBehaviour {
     public float sizeChangeSpeed = 1.1f;
 
     private float colorStartTime;
+    private float fillStartTime;
 
     private Color currentColor;
 
@@ -146,9 +147,8 @@ public class UIEffect : MonoBehaviour {
         }
 
         if (fillImage) {
-            // The fill reuses colorStartTime, which only Start and FadeColor set, so the fill
-            // measures from the last fade start. FillImage does not reset that time.
-            float step = (Time.unscaledTime - colorStartTime) / fillDuration;
+            // The fill measures from its own start, which FillImage sets.
+            float step = (Time.unscaledTime - fillStartTime) / fillDuration;
             myImage.fillAmount = step;
 
             if (step > 1.0f) {
@@ -218,6 +218,8 @@ public class UIEffect : MonoBehaviour {
     }
 
     public void FadeColor (Color startcol, Color newcol) {
+        myTextColor = startcol;
+        myImageColor = startcol;
         colorStartTime = Time.unscaledTime;
         fadeColor = true;
         targetColor = newcol;
@@ -278,6 +280,7 @@ public class UIEffect : MonoBehaviour {
             return;
         }
 
+        this.fillStartTime = Time.unscaledTime;
         this.fillDuration = filldur;
         this.fillImage = true;
     }

@@ -218,6 +218,7 @@ namespace UnityEngine
             co.Step();
             return co;
         }
+        public void StopCoroutine(Coroutine routine) { if (routine != null) routine.Stop(); }
         public void StopAllCoroutines() { foreach (Coroutine co in coroutines.ToArray()) co.Stop(); }
 
         public void Invoke(string methodName, float time) => Engine.invokes.Add(new Engine.Invocation { owner = this, method = methodName, due = Time.timeD + time });
