@@ -53,7 +53,10 @@ public class UnlockController : MonoBehaviour
             OnSwitch();
         }
         
-        PlayerSaveHandler.me.SaveGame(15f);
+        if (firstTime)
+        {
+            PlayerSaveHandler.me.SaveGame(15f);
+        }
     }
 
     public bool HasUnlocked(UnlockBlockType blockType)

@@ -32,7 +32,7 @@ public class Box_Switcher : Switch
         activeSound.SetActive(false);
         deActiveSound.SetActive(false);
 
-        if(SV.potatoMode)
+        if(SV.potatoMode && models.Count == 2)
         {
             models[1].SetActive(false);
             models[1].SetActive(true);

@@ -126,6 +126,8 @@ public class EffectHelper : PooledObject
             AudioClip clip = audioClips[index];
             audioClips.Clear();
             audioClips.Add(clip);
+            volumes[0] = volumes[index];
+            pitches[0] = pitches[index];
         }
     }
     #endregion

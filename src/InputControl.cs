@@ -155,7 +155,7 @@ public class InputControl : MonoBehaviour
             ButtonName buttonName = buttonNames[i];
             List<string> foundNames = new List<string>();
 
-            if (savedButtonNames.ContainsKey(buttonName))
+            if (!onlyFirstName && savedButtonNames.ContainsKey(buttonName))
             {
                 foundNames = savedButtonNames[buttonName];
             }
@@ -192,7 +192,7 @@ public class InputControl : MonoBehaviour
                     }
                 }
 
-                if (foundNames.Count > 0)
+                if (foundNames.Count > 0 && !onlyFirstName)
                     savedButtonNames[buttonName] = foundNames;
             }
 

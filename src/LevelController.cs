@@ -111,11 +111,11 @@ public class LevelController : MonoBehaviour {
 			StartCoroutine(this.RunLevelStartFancy());
 		} else {// to NOT put player back to life when he dies and then goes to the main menu scene and then clicks 'resume'
 			PlayerCharacter.me.LevelStart_GameOver();
-		}
 
-		// letting player vulnerable again
-		if (PlayerCharacter.me != null) {
-			PlayerCharacter.me.ToggleIndestructable(false);
+			// letting player vulnerable again (the intro does so when it ends)
+			if (PlayerCharacter.me != null) {
+				PlayerCharacter.me.ToggleIndestructable(false);
+			}
 		}
 	}
 

@@ -233,13 +233,13 @@ public class MovingPlatform : MonoBehaviour
                     }
                     else
                     {
-                        wpIndex = indexDirection > 0 ? waypointPositions.Count - 1 : 1;
+                        wpIndex = indexDirection > 0 ? waypointPositions.Count - 2 : 1;
                         indexDirection *= -1;
                     }
                 }
                 else
                 {
-                    wpIndex = indexDirection > 0 ? waypointPositions.Count - 1 : 1;
+                    wpIndex = indexDirection > 0 ? waypointPositions.Count - 2 : 1;
                     indexDirection *= -1;
                 }
             }

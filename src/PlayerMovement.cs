@@ -170,6 +170,7 @@ public class PlayerMovement : MonoBehaviour
         if (isFrozen)
         {
             animator.SetBool("Run", false);
+            JetEffects[1].SetActive(false);
             return;
         }
         if (TimeFreezer.me.isMenuFrozen)
@@ -180,6 +181,7 @@ public class PlayerMovement : MonoBehaviour
             
         if (!isGrounded || TimeFreezer.me.isFrozen)
         {
+            JetEffects[1].SetActive(false);
             return;
         }
         

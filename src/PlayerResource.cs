@@ -114,7 +114,7 @@ public class PlayerResource
 
         if (current < oldValue)
         {
-            lastDrainTime = Time.time;
+            lastDrainTime = useUnscaledTime ? Time.unscaledTime : Time.time;
             groundedSinceLastDrain = false;
         }
     }
@@ -127,7 +127,7 @@ public class PlayerResource
 
     public void Regenerate()
     {
-        if (regeneration == 0f || Time.time < lastDrainTime + regenerationCD)
+        if (regeneration == 0f || (useUnscaledTime ? Time.unscaledTime : Time.time) < lastDrainTime + regenerationCD)
         {
             return;
         }

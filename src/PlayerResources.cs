@@ -91,6 +91,11 @@ public class PlayerResources : MonoBehaviour
 
     public void UpdateAllUIs()
     {
+        if (resources == null)
+        {
+            return;
+        }
+
         foreach (PlayerResource res in resources.Values)
         {
             res.MyUpdate();

@@ -8,6 +8,7 @@ public class ScreenFader : MonoBehaviour
     private bool isFading = false;
     private bool fadeOut = false;
     private float currentAlpha;
+    private float startAlpha;
     private float fadeStartTime = 0f, fadeDuration = 0f;
 
 
@@ -47,6 +48,7 @@ public class ScreenFader : MonoBehaviour
 
 
         isFading = true;
+        startAlpha = currentAlpha;
         fadeStartTime = Time.time;
         fadeDuration = _duration;
 
@@ -77,9 +79,9 @@ public class ScreenFader : MonoBehaviour
         float percent = (Time.time - fadeStartTime) / fadeDuration;
 
         if (fadeOut)
-            currentAlpha = Mathf.Lerp(0f, 1f, percent);
+            currentAlpha = Mathf.Lerp(startAlpha, 1f, percent);
         else
-            currentAlpha = Mathf.Lerp(1f, 0f, percent);
+            currentAlpha = Mathf.Lerp(startAlpha, 0f, percent);
 
         Color c = Color.black;
         c.a = currentAlpha;
