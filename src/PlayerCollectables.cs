@@ -43,12 +43,8 @@ public class PlayerCollectables : MonoBehaviour {
             PlayerShooter.me.ToggleShooting(true);
 
         // Unlock time freeze
-        if (collectableType == CollectableType.TimeFreezer || collectableType == CollectableType.X1_TimeFreezer)
+        if (collectableType == CollectableType.TimeFreezer)
             PlayerMovement.me.ToggleCanFreezeTime(true);
-
-        // Unlock shrinking
-        if (collectableType == CollectableType.X1_Shrinker)
-            PlayerShrinker.me.SetCanShrink(true);
 
         if (collectableType == CollectableType.ShotUpgrade)
             PlayerShooter.me.SetShotUpgradeLevel();

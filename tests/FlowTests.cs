@@ -169,6 +169,20 @@ public class FlowTests : GameTest
         Restart();
         Assert.DoesNotContain(log, l => l.StartsWith("Can not read"));
         Assert.Equal("not a save", File.ReadAllText(savePath + "_deleted"));
+
+        MemoryStream stream = new MemoryStream();   // a file naming a type no save holds is refused before it is made
+        new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter().Serialize(stream, new NotASave());
+        File.WriteAllText(savePath, PlayerSave_Base.Encrypt(Convert.ToBase64String(stream.ToArray())));
+        Restart();
+        Assert.Contains(log, l => l.StartsWith("Can not read saved account file"));
+        Assert.False(NotASave.made);
+    }
+
+    [Serializable]
+    public class NotASave : System.Runtime.Serialization.IDeserializationCallback
+    {
+        public static bool made;
+        public void OnDeserialization(object sender) { made = true; }
     }
 
     [Fact]
@@ -344,6 +358,10 @@ public class FlowTests : GameTest
         Assert.Equal(0f, music[(int)MusicType.Level].volume);
         Engine.Run(1.1f);
         Assert.Equal(0.025f, music[(int)MusicType.Boss].volume);
+        MusicFader.me.StartFading(true, 0f, true, MusicType.Boss);      // a fade of no duration ends at once
+        Assert.Equal(0f, music[(int)MusicType.Boss].volume);
+        MusicFader.me.StartFading(false, 0f, true, MusicType.Level);
+        Assert.Equal(0.025f, music[(int)MusicType.Level].volume);
 
         AudioClip clip = AudioClip.Create("Beep", 2f);
         Func<AudioSpawn[]> playing = () => LevelController.me.GetComponentsInChildren<AudioSpawn>().Where(a => a.GetComponent<AudioSource>().clip == clip).ToArray();

@@ -139,8 +139,17 @@ public class WorldTests : GameTest
     {
         EnemySpawner spawner = null;
         Enemy_Base guard = null;
+        Enemy_Shooter waves = null;
         Level<LevelController>((root, lc) =>
         {
+            GameObject turret = Go("Turret", root, -4f, 6f);
+            Body(turret, 1f, 1f, true);
+            turret.AddComponent<EnemyCharacter>();
+            turret.AddComponent<Enemy_Base>().wayPoints = new List<GameObject>();
+            waves = turret.AddComponent<Enemy_Shooter>();
+            waves.shootAutomatically = false;
+            waves.attacks = new List<EnemyAttackPattern> { new EnemyAttackPattern { shotPrefab = ShotPrefab("TurretShot", "EnemyShot"), shotSpawnPos = Points(turret, -4f, 7f, -3f, 7f), nAttacks = 4, shotSpeed = 1f, shotIntervalDuration = 0.1f, attackIntervalDuration = 1f } };
+
             GameObject prefab = EnemyPrefab("Enemy");
             spawner = Spawner(root, 3f, prefab, SpawnCycle.Formation, Points(root, 2f, 5f, 6f, 5f), Points(root, 3f, 5f, 7f, 5f), Points(root, 4f, 5f, 8f, 5f));
 
@@ -173,6 +182,13 @@ public class WorldTests : GameTest
         Engine.Run(1.5f);
         Assert.NotEqual(guardPos, guard.transform.position);
         Assert.True(PlayerCharacter.me.hp < 5f, "the woken shooter hits the player");
+
+        Func<int> turretShots = () => Array.FindAll(World.scene.GetComponentsInChildren<Shot>(), s => s.name.StartsWith("TurretShot")).Length;
+        waves.Shoot();                              // a wave is a shot from each spawn point; the pause comes between waves
+        Engine.Run(0.5f);
+        Assert.Equal(2, turretShots());
+        Engine.Run(1f);
+        Assert.Equal(4, turretShots());
     }
 
     [Fact]
@@ -205,7 +221,24 @@ public class WorldTests : GameTest
         Assert.Equal(2, Connections());
         Assert.Equal(0, reports);
 
-        foreach (Enemy_Base e in living) e.myChar.ChangeHP(-1f);
+        TimeFreezer.me.ToggleTimeFreeze(true);
+        foreach (Enemy_Base e in Living(spawner).GetRange(0, 2)) e.myChar.ChangeHP(-1f);
+        TimeFreezer.me.ToggleTimeFreeze(true, FreezeReason.Menu);
+        TimeFreezer.me.ToggleTimeFreeze(false);     // two die while a menu keeps time frozen...
+        TimeFreezer.me.ToggleTimeFreeze(false, FreezeReason.Menu);
+        TimeFreezer.me.ToggleTimeFreeze(true);
+        TimeFreezer.me.ToggleTimeFreeze(false);     // ...and the next unfreeze updates their connections
+        Engine.Frame();
+        Assert.Equal(0, Connections());
+        Engine.Run(0.6f);
+        Connection[] connections = World.scene.GetComponentsInChildren<Connection>();
+        Assert.Equal(2, connections.Length);
+        TimeFreezer.me.ToggleTimeFreeze(true);
+        TimeFreezer.me.ToggleTimeFreeze(false);     // a later unfreeze leaves the respawned formation's connections be
+        Engine.Frame();
+        Assert.Equal(connections, World.scene.GetComponentsInChildren<Connection>());
+
+        foreach (Enemy_Base e in Living(spawner)) e.myChar.ChangeHP(-1f);
         Engine.Run(1f);
         Assert.Empty(Living(spawner));
         Assert.Equal(1, reports);
@@ -438,6 +471,11 @@ public class WorldTests : GameTest
         Assert.Equal(new Vector3(12f, 6f, -CameraMover.me.camZOffset), HighestCamera(350));
         Assert.Equal(18f, moving.transform.position.x);
         Assert.True(lc.randBrizzler[0].instaDeath.activeSelf);
+
+        lc.StartEvent();
+        PlayerCharacter.me.Kill();                  // a death within 5 s of the start keeps them off
+        Engine.Run(6f);
+        Assert.False(lc.randBrizzler[0].instaDeath.activeSelf);
     }
 
     // == JOB 13: PUZZLE ELEMENTS ==
@@ -764,6 +802,22 @@ public class WorldTests : GameTest
         Hold("Escape", 0.02f);
         Assert.False(map.enabled);
         Assert.False(TimeFreezer.me.isMenuFrozen);
+
+        GameObject eye = new GameObject("Eye");     // a perspective camera pans too once zoomed in
+        eye.SetActive(false);
+        PinchZoom pinch = eye.AddComponent<PinchZoom>();
+        pinch.myCam = eye.AddComponent<Camera>();
+        pinch.myCam.orthographic = false;
+        pinch.camMoveSpeed = 1f;
+        eye.SetActive(true);
+        pinch.ToggleActive(true);
+        Input.touches = new[] { new Touch { position = new Vector2(900f, 540f), deltaPosition = new Vector2(-10f, 0f) }, new Touch { position = new Vector2(1020f, 540f), deltaPosition = new Vector2(10f, 0f) } };
+        Engine.Frame();
+        Assert.Equal(59.5f, pinch.myCam.fieldOfView, 3);
+        Input.touches = new[] { new Touch { position = new Vector2(900f, 540f), deltaPosition = new Vector2(30f, 0f) } };
+        Engine.Frame();
+        Assert.Equal(-1f, eye.transform.position.x, 3);
+        Input.touches = new Touch[0];
     }
 
     // == JOB 16: CAMERA AND SCREEN EFFECTS ==
@@ -806,6 +860,26 @@ public class WorldTests : GameTest
         Engine.Run(0.6f);
         Assert.Equal(1f, fader.color.a);
         Assert.Equal(1f, duration);
+
+        CameraMover.me.StartZooming(5f, 8f, 0f);    // a zoom of no duration is set at once
+        Assert.Equal(8f, cam.orthographicSize);
+        CameraMover.me.MoveTo_Duration(new Vector3(20f, 4f, 0f), 1f, false, "Event");
+        Engine.Run(1.1f);                           // the move's block ends with it, so an unnamed move goes
+        CameraMover.me.MoveTo_Duration(new Vector3(20f, 4f, 0f), 0f, true);
+        Assert.Equal(20f, cam.transform.position.x);
+        CameraMover.me.MoveToPlayer(0.5f);          // a slow follow back to the player gives way to a new move
+        Engine.Frame();
+        CameraMover.me.MoveTo(new Vector3(30f, 4f, 0f), 50f, true);
+        Engine.Run(1f);
+        Assert.Equal(30f, cam.transform.position.x, 3);
+
+        CameraEffects.me.ToggleGameOverEffect(true);
+        Engine.Run(0.5f);
+        CameraEffects.me.ToggleGameOverEffect(false);   // hidden before its red flash and second fade: they stay off
+        Engine.Run(3f);
+        Assert.False(CameraEffects.me.flashRed.activeSelf);
+        Assert.False(CameraEffects.me.GameOverScreen.activeSelf);
+        Assert.Equal(0f, fader.color.a);
     }
 
     [Fact]
@@ -840,6 +914,15 @@ public class WorldTests : GameTest
         Assert.Equal(new[] { false, false, true }, once.ConvertAll(g => g.activeSelf));    // once: stops on the last sprite
         Assert.Equal(new Vector2(0.25f + Time.time * 0.5f, 0.75f), horizontal.mainTextureOffset);
         Assert.Equal(new Vector2(0.25f, 0.75f + Time.time * 0.2f), upright.mainTextureOffset);
+
+        UIEffect fill = Go("Fill", null).AddComponent<UIEffect>();
+        fill.myImage = fill.gameObject.AddComponent<UnityEngine.UI.Image>();
+        fill.FadeColor(Color.white, Color.black);   // from the given colour
+        Engine.Run(1f);
+        Assert.Equal(0.5f, fill.myImage.color.r, 1);
+        fill.FillImage(2f);                         // the fill counts from its own start
+        Engine.Run(1f);
+        Assert.Equal(0.5f, fill.myImage.fillAmount, 1);
     }
 
     // == JOB 20: BUILDINGS ==
