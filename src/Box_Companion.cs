@@ -70,28 +70,28 @@ public class Box_Companion : MonoBehaviour {
 	private const float CATCH_SPEED = 1;
 	private void MakeCatching() {
 		if (this.catchStep == 0) {
-			float progress = Time.time - this.catchStartTime;
-			float _progress = progress / CATCH_SPEED;
+			float elapsed = Time.time - this.catchStartTime;
+			float progress = elapsed / CATCH_SPEED;
 
-			Vector3 pos = Vector3.Lerp(this.catchStartPos, this.catchEndPos + Vector3.up * 0.5f, _progress);
+			Vector3 pos = Vector3.Lerp(this.catchStartPos, this.catchEndPos + Vector3.up * 0.5f, progress);
 			this.transform.position = pos;
 			
-			Quaternion rot = Quaternion.Lerp(this.catchStartRot, this.catchEndRot, _progress);								
+			Quaternion rot = Quaternion.Lerp(this.catchStartRot, this.catchEndRot, progress);								
 			this.transform.rotation = rot;
 
 
-			if (_progress >= 1 ) {
+			if (progress >= 1 ) {
 				this.catchStep++;
 				this.catchStartTime = Time.time;
 			}
 		} else {
-			float progress = Time.time - this.catchStartTime;
-			float _progress = progress / CATCH_SPEED;
+			float elapsed = Time.time - this.catchStartTime;
+			float progress = elapsed / CATCH_SPEED;
 
-			Vector3 pos = Vector3.Lerp(this.catchEndPos + Vector3.up * 0.5f, this.catchEndPos, _progress);
+			Vector3 pos = Vector3.Lerp(this.catchEndPos + Vector3.up * 0.5f, this.catchEndPos, progress);
 			this.transform.position = pos;
 
-			if (_progress >= 1) {
+			if (progress >= 1) {
 				this.doCatching = false;
 			}
 		}

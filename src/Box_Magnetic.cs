@@ -118,11 +118,11 @@ public class Box_Magnetic : MonoBehaviour
 
         Vector3 newPos = transform.position + movementAxis * dist;
 
-        float s = transform.localScale.x;
+        float scale = transform.localScale.x;
         float moveDist = Mathf.Abs(dist) + 0.15f * myColl.size.y / 2f;
         RaycastHit2D[] blockingRaycastHits = Physics2D.BoxCastAll(
             transform.position, 
-            myColl.size * 0.85f * s, 
+            myColl.size * 0.85f * scale, 
             gameObject.transform.eulerAngles.z, 
             movementAxis * Mathf.Sign(dist), 
             moveDist, 
@@ -136,11 +136,11 @@ public class Box_Magnetic : MonoBehaviour
             if (raycastHit2D.collider.gameObject == gameObject) continue;
             if (isMounted && raycastHit2D.collider.gameObject == PlayerMovement.me.gameObject) continue;
 
-            Vector3 ray = raycastHit2D.point;
-            aim = new Vector3(ray.x - transform.position.x, ray.y - transform.position.y, 0f);
+            Vector3 hitPoint = raycastHit2D.point;
+            aim = new Vector3(hitPoint.x - transform.position.x, hitPoint.y - transform.position.y, 0f);
             dist = Vector3.Dot(aim, movementAxis);
             newPos = transform.position + movementAxis * dist;
-            newPos -= movementAxis * Mathf.Sign(dist) * myColl.size.y / 2f * s;
+            newPos -= movementAxis * Mathf.Sign(dist) * myColl.size.y / 2f * scale;
             hasBlockingCollider = true;
         }
 
@@ -183,8 +183,8 @@ public class Box_Magnetic : MonoBehaviour
 
         transform.position = newPos;
 
-        Vector2 camPos2 = Camera.main.WorldToScreenPoint(PlayerMovement.me.transform.position);
-        Vector2 dirToShoot = new Vector2(x - camPos2.x, y - camPos2.y);
+        Vector2 playerScreenPos = Camera.main.WorldToScreenPoint(PlayerMovement.me.transform.position);
+        Vector2 dirToShoot = new Vector2(x - playerScreenPos.x, y - playerScreenPos.y);
         Vector2 dirToShootNormalized = dirToShoot.normalized;
         PlayerEffects.me.UpdateMagnetEffect(dirToShootNormalized);
     }

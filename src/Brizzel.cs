@@ -10,7 +10,7 @@ public class Brizzel : MonoBehaviour {
     public GameObject brizzelLine;
     public GameObject potatoModel;
 
-    private bool initizalized = false;
+    private bool initialized = false;
 
     /// <summary>
     /// If the level was initialized before this object woke, it sets itself up at once; otherwise
@@ -25,8 +25,8 @@ public class Brizzel : MonoBehaviour {
 
     void Initialize () {
         // Both Awake and the event can call this, so the flag makes the setup run only once.
-        if (initizalized) return;
-        initizalized = true;
+        if (initialized) return;
+        initialized = true;
         if (!SV.potatoMode || potatoModel == null)
         {
             if (potatoModel != null)
