@@ -119,9 +119,9 @@ public class CameraEffects : MonoBehaviour {
 	/// This overload is a coroutine and only runs when passed to StartCoroutine; it waits delay
 	/// seconds and then spawns the text.
 	/// </summary>
-	public IEnumerator ShowText(float delay, string s, Color startcol, float posy, float posx, bool fadecolor = true, float changedur = 5f, float sizespeed = 1.01f, int fontsize = 22, RectTransform parenttrans = null){
+	public IEnumerator ShowText(float delay, string s, Color startcol, float xpos, float ypos, bool fadecolor = true, float changedur = 5f, float sizespeed = 1.01f, int fontsize = 22, RectTransform parenttrans = null){
 		yield return new WaitForSeconds(delay);
-		ShowText(s, startcol, posy, posx, fadecolor, changedur, sizespeed, fontsize);
+		ShowText(s, startcol, xpos, ypos, fadecolor, changedur, sizespeed, fontsize);
 	}
 	public void ShowLostLifeUIEffect(){
 		GameObject newEffect = Instantiate(lostLifeUIEffect);

@@ -77,11 +77,11 @@ public class CameraMover : MonoBehaviour
 		//Zoom
 		if (isZooming)
 		{
-			float f = (Time.time - zoomStartTime) / zoomDuration;
-			currentZoom = Mathf.Lerp(startZoom, endZoom, f);
+			float progress = (Time.time - zoomStartTime) / zoomDuration;
+			currentZoom = Mathf.Lerp(startZoom, endZoom, progress);
 			myCam.orthographicSize = currentZoom;
 
-			if (f >= 1f)
+			if (progress >= 1f)
 			{
 				myCam.orthographicSize = endZoom;
 				isZooming = false;
@@ -163,10 +163,10 @@ public class CameraMover : MonoBehaviour
 		hasFixedPosition = setFixed;
 	}
 
-	public void SetCamOffset(float xpixels, float ypixels)
+	public void SetCamOffset(float xOffset, float yOffset)
 	{
-		camYOffset = ypixels;
-		camXOffset = xpixels;
+		camYOffset = yOffset;
+		camXOffset = xOffset;
 	}
 
 	public void Reset()
@@ -178,38 +178,38 @@ public class CameraMover : MonoBehaviour
 	}
 
 	//blocking
-	private void AddBlock(string s, float d)
+	private void AddBlock(string reason, float _duration)
 	{
-		if (!blockReasons.ContainsKey(s))
+		if (!blockReasons.ContainsKey(reason))
 		{
-			blockReasons.Add(s, Time.time + d);
+			blockReasons.Add(reason, Time.time + _duration);
 		}
 		else
 		{
-			blockReasons[s] = Mathf.Max(blockReasons[s], Time.time + d);
+			blockReasons[reason] = Mathf.Max(blockReasons[reason], Time.time + _duration);
 		}
 
 		isBlocked = true;
 	}
 
-	private void RemoveBlock(string s)
+	private void RemoveBlock(string reason)
 	{
-		if (!blockReasons.ContainsKey(s))
+		if (!blockReasons.ContainsKey(reason))
 		{
 			return;
 		}
 
-		blockReasons.Remove(s);
+		blockReasons.Remove(reason);
 		isBlocked = blockReasons.Count > 0;
 	}
 
 	private void RemoveExpiredBlocks()
 	{
-		foreach (string s in new List<string>(blockReasons.Keys))
+		foreach (string reason in new List<string>(blockReasons.Keys))
 		{
-			if (Time.time >= blockReasons[s])
+			if (Time.time >= blockReasons[reason])
 			{
-				blockReasons.Remove(s);
+				blockReasons.Remove(reason);
 			}
 		}
 		isBlocked = blockReasons.Count > 0;
@@ -315,10 +315,10 @@ public class CameraMover : MonoBehaviour
 		{
 			//adjust position
 			currentDuration += useUnscaledTime ? Time.unscaledDeltaTime : Time.deltaTime;
-			float f = currentDuration / duration;
-			transform.position = Vector3.Lerp(startPos, endPos, f);
+			float progress = currentDuration / duration;
+			transform.position = Vector3.Lerp(startPos, endPos, progress);
 
-			if (f >= 1f)
+			if (progress >= 1f)
 			{
 				isMoving = false;
 				hasFixedPosition = fixPositionAfterMoving;
