@@ -60,21 +60,21 @@ public class Character : MonoBehaviour
 	}
 
 	//changing HP
-	public void ChangeHP(float a, bool force = false, bool _isReset = false)
+	public void ChangeHP(float amount, bool force = false, bool _isReset = false)
 	{
-		if (isDead && (!force || a < 0))
+		if (isDead && (!force || amount < 0))
 		{
 			return;
 		}
 
 		//character cant take damage
-		if (a < 0 && indestructable && !force)
+		if (amount < 0 && indestructable && !force)
 		{
 			return;
 		}
 
 		//calculate new hp
-		hp = Mathf.Clamp(hp + a, 0, maxHP);
+		hp = Mathf.Clamp(hp + amount, 0, maxHP);
 		if (hp < 0.5f)
 		{
 			hp = 0;
@@ -94,7 +94,7 @@ public class Character : MonoBehaviour
 			}
 		}
 
-		MyChangeHP(a, force);
+		MyChangeHP(amount, force);
 	}
 
 	public void Kill(bool _isReset = false)

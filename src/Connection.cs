@@ -8,8 +8,8 @@ public class Connection : MonoBehaviour
 {
 	public LightningBoltScript lightning;
 
-	public void Initialize(GameObject _go1, GameObject _go2){
-		lightning.StartObject = _go1;
-		lightning.EndObject = _go2;
+	public void Initialize(GameObject _startObject, GameObject _endObject){
+		lightning.StartObject = _startObject;
+		lightning.EndObject = _endObject;
 	}
 }

@@ -143,14 +143,14 @@ public class EnemySpawner : MonoBehaviour
 		{
 			isFirstSpawn = false;
 
-			float d = spawnInfo.delay;
-			if (d == 0)
+			float delay = spawnInfo.delay;
+			if (delay == 0)
 			{
 				ActualSpawn(nextSpawnIndex, isRespawn);
 			}
 			else
 			{
-				StartCoroutine(DelayedSpawn(nextSpawnIndex, isRespawn, d));
+				StartCoroutine(DelayedSpawn(nextSpawnIndex, isRespawn, delay));
 			}
 		}
 
@@ -247,8 +247,8 @@ public class EnemySpawner : MonoBehaviour
 				eb.wayPoints = spawnInfo.wayPoints;
 				eb.DontTeleportToFirstWP();
 
-				float f = spawnCycle == SpawnCycle.Formation ? Mathf.Max(0, Time.time - firstSpawnTime - delay) : 0f;
-				eb.Initialize(this, f);
+				float spawnOffset = spawnCycle == SpawnCycle.Formation ? Mathf.Max(0, Time.time - firstSpawnTime - delay) : 0f;
+				eb.Initialize(this, spawnOffset);
 
 				allEnemies.Add(eb);
 				livingEnemyIndizes.Add(index);
@@ -317,8 +317,8 @@ public class EnemySpawner : MonoBehaviour
 
 		isMissingEnemies = spawnCycle == SpawnCycle.Formation && allEnemies.Count > 0;
 		
-		float rt = Time.time + respawnCD;
-		nextRespawnTime = (nextRespawnTime < 0) ? rt : Mathf.Min(nextRespawnTime, rt);
+		float respawnTime = Time.time + respawnCD;
+		nextRespawnTime = (nextRespawnTime < 0) ? respawnTime : Mathf.Min(nextRespawnTime, respawnTime);
 
 		hasAllEnemiesDefeated = allEnemies.Count == 0;
 
@@ -409,21 +409,21 @@ public class EnemySpawner : MonoBehaviour
 
 	private void SpawnConnection(int i, int j)
 	{
-		GameObject g1 = infos[i].myEnemy.gameObject;
-		GameObject g2 = infos[j].myEnemy.gameObject;
+		GameObject firstEnemy = infos[i].myEnemy.gameObject;
+		GameObject secondEnemy = infos[j].myEnemy.gameObject;
 
 		//Setup
-		GameObject cConnection = Instantiate(SV.enemyFormationConnection, Vector3.zero, Quaternion.identity);
+		GameObject connectionObject = Instantiate(SV.enemyFormationConnection, Vector3.zero, Quaternion.identity);
 		if (LevelController.me != null)
 		{
-			cConnection.transform.SetParent(LevelController.me.transform);
+			connectionObject.transform.SetParent(LevelController.me.transform);
 		}
 
-		Connection c = cConnection.GetComponent<Connection>();
-		c.Initialize(g1, g2);
+		Connection connection = connectionObject.GetComponent<Connection>();
+		connection.Initialize(firstEnemy, secondEnemy);
 
 		//Listing
-		connections.Add(c);
+		connections.Add(connection);
 
 		//Existing Connections
 		if (!existingConnections.ContainsKey(i))
