@@ -172,22 +172,22 @@ public class Enemy_Caster : Enemy_Base
 
             int index = i > pattern.shotSpawnPos.Count - 1 ? i - pattern.shotSpawnPos.Count * nwave : i;
 
-            GameObject s = null;
+            GameObject shotGO = null;
             if (pattern.prefabIndex >= 0)
             {
-                s = ObjectPooler.globalPooler.GetPooledObject(pattern.prefabIndex);
+                shotGO = ObjectPooler.globalPooler.GetPooledObject(pattern.prefabIndex);
 
-                s.transform.position = pattern.shotSpawnPos[index].transform.position;
-                s.transform.rotation = pattern.shotSpawnPos[index].transform.rotation;
+                shotGO.transform.position = pattern.shotSpawnPos[index].transform.position;
+                shotGO.transform.rotation = pattern.shotSpawnPos[index].transform.rotation;
             }
             else
             {
                 if(Debug.isDebugBuild) Debug.Log("Warning: Enemy " + gameObject.name + " not using pooled object: " + pattern.shotPrefab.name + "!", gameObject);
-                s = (GameObject)Instantiate(pattern.shotPrefab, pattern.shotSpawnPos[index].transform.position, pattern.shotSpawnPos[index].transform.rotation);
+                shotGO = Instantiate(pattern.shotPrefab, pattern.shotSpawnPos[index].transform.position, pattern.shotSpawnPos[index].transform.rotation);
             }
 
             // direction
-            Shot shot = s.GetComponent<Shot>();
+            Shot shot = shotGO.GetComponent<Shot>();
 
             Vector2 dir = new Vector2();
             if (pattern.targetPlayer)

@@ -60,8 +60,8 @@ public class Enemy_WormBoss_P1 : Enemy_Caster
 
         model.transform.position = positions[rand].transform.position;
         model.transform.rotation = positions[rand].transform.rotation;
-        model.SetActive(false); ;
-        model.SetActive(true); ;
+        model.SetActive(false);
+        model.SetActive(true);
 
         yield return new WaitForSeconds(1f);
 
