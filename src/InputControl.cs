@@ -87,25 +87,25 @@ public class InputControl : MonoBehaviour
     #endregion
 
     #region Methods - Getters & Setters ---------------------------------
-    public void SetPressed(ButtonName a, float duration = -1f)
+    public void SetPressed(ButtonName buttonName, float duration = -1f)
     {
-        if (!controls.ContainsKey(a))
+        if (!controls.ContainsKey(buttonName))
         {
-            Debug.Log("Can not set CD to key '" + a + "': Key does not exist!");
+            Debug.Log("Can not set CD to key '" + buttonName + "': Key does not exist!");
             return;
         }
 
-        controls[a].SetCD(duration);
+        controls[buttonName].SetCD(duration);
     }
 
-    public bool GetBool(ButtonName a, bool resetPressedState = false)
+    public bool GetBool(ButtonName buttonName, bool resetPressedState = false)
     {
-        return controls[a].GetBoolValue(resetPressedState);
+        return controls[buttonName].GetBoolValue(resetPressedState);
     }
 
-    public float GetFloat(ButtonName a, bool resetPressedState = false)
+    public float GetFloat(ButtonName buttonName, bool resetPressedState = false)
     {
-        return controls[a].GetFloatValue(resetPressedState);
+        return controls[buttonName].GetFloatValue(resetPressedState);
     }
 
     public bool IsPressed(ButtonName bn)
