@@ -130,11 +130,10 @@ public class MovingPlatform : MonoBehaviour
             if (drawnPath == null)
             {
                 // Create path game object and connect it as child to the level controller
-                GameObject _drawnPath = Instantiate(linePrefabs[_index], Vector3.zero, Quaternion.identity) as GameObject;
+                GameObject _drawnPath = Instantiate(linePrefabs[_index], Vector3.zero, Quaternion.identity);
                 if (LevelController.me != null)
                     _drawnPath.transform.SetParent(LevelController.me.transform);
-                LineRenderer line = _drawnPath.GetComponent<LineRenderer>();
-                drawnPath = line;
+                drawnPath = _drawnPath.GetComponent<LineRenderer>();
             }
             drawnPath.positionCount = waypointPositions.Count;
             for (int i = 0; i < waypointPositions.Count; i++)
@@ -388,7 +387,7 @@ public class MovingPlatform : MonoBehaviour
 
     void OnEnable()
     {
-        LevelController.OnInitializeLevel += new LevelController.InitializeLevelAction(SetNextWP);
+        LevelController.OnInitializeLevel += SetNextWP;
         if (resetOnPlayerDeath)
         {
             PlayerCharacter.OnPlayerDeath += Reset;

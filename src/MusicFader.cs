@@ -74,8 +74,8 @@ public class MusicFader : MonoBehaviour {
 		return fadeDuration;
 	}
 
-	public void SetVolume(float a){
-		currentVol = a;
+	public void SetVolume(float volume){
+		currentVol = volume;
 	}
 
 	void Update () {
