@@ -48,7 +48,7 @@ public class PlayerEffects : MonoBehaviour {
 	public void ToggleMagnetEffect(GameObject boxPos, bool active = true){
 		StartCoroutine (ToggleMagnet (boxPos, active));
 	}
-	IEnumerator ToggleMagnet(GameObject pos, bool active){
+	IEnumerator ToggleMagnet(GameObject target, bool active){
 		PlayerMovement.me.ToggleMagnetActive(active);
 		magnetIsActive = active;
 		magnetEffect.SetActive (false);
@@ -66,12 +66,12 @@ public class PlayerEffects : MonoBehaviour {
 			float inx = InputControl.me.GetFloat(ButtonName.Fire_X, false) * Screen.width;
 			float iny = InputControl.me.GetFloat(ButtonName.Fire_Y, false) * Screen.height;
 			Vector2 playerpos = Camera.main.WorldToScreenPoint (PlayerMovement.me.transform.position);
-			Vector2 newVector = new Vector2 (inx - playerpos.x, iny - playerpos.y);
-			Vector2 newDir = newVector.normalized;
-			me.UpdateMagnetEffect (newDir);
-			magnetEnd.transform.position = pos.transform.position;
+			Vector2 aimOffset = new Vector2 (inx - playerpos.x, iny - playerpos.y);
+			Vector2 aimDir = aimOffset.normalized;
+			me.UpdateMagnetEffect (aimDir);
+			magnetEnd.transform.position = target.transform.position;
 			// Parenting the beam end to the target keeps it on the target as the target moves.
-			magnetEnd.transform.parent = pos.transform;
+			magnetEnd.transform.parent = target.transform;
 			yield return new WaitForSeconds (Time.deltaTime);
 			animator.SetBool ("UseMagnet", magnetIsActive);
 			magnetEffect.SetActive (magnetIsActive);

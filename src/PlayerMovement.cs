@@ -57,10 +57,10 @@ public class PlayerMovement : MonoBehaviour
 
     private void SetGrounded()
     {
-        float rayCastLength = coll.size.x / 2;
-        float rayCastLength2 = coll.size.y / 2 - rayCastLength + 0.1f;
+        float castRadius = coll.size.x / 2;
+        float castDistance = coll.size.y / 2 - castRadius + 0.1f;
 
-        RaycastHit2D[] hits = Physics2D.CircleCastAll(transform.position, rayCastLength * .9f, -Vector2.up, rayCastLength2, SV.floorMask);
+        RaycastHit2D[] hits = Physics2D.CircleCastAll(transform.position, castRadius * .9f, -Vector2.up, castDistance, SV.floorMask);
         bool newIsGrounded = false;
         foreach (RaycastHit2D hit in hits)
         {
@@ -135,11 +135,11 @@ public class PlayerMovement : MonoBehaviour
             
         if (canFreezeTime && !isFrozen && InputControl.me.GetBool(ButtonName.TimeFreeze) && (!PlayerCharacter.me.isBotdy || TimeFreezer.me.isFrozen || PlayerResources.me.HasResource(ResourceType.X1_TimeFreeze, 1f, true)))
         {
-            bool freeze = TimeFreezer.me.isFrozen;
-            TimeFreezer.me.ToggleTimeFreeze(!freeze, FreezeReason.TimeFreezer, false);
+            bool wasFrozen = TimeFreezer.me.isFrozen;
+            TimeFreezer.me.ToggleTimeFreeze(!wasFrozen, FreezeReason.TimeFreezer, false);
             if (PlayerCharacter.me.isBotdy)
             {
-                if (!freeze)
+                if (!wasFrozen)
                 {
                     Init_X1_LineMovement();
                 }
@@ -191,18 +191,18 @@ public class PlayerMovement : MonoBehaviour
         bool jump = InputControl.me.GetBool(ButtonName.Jump);
 
 
-        Vector2 newVelocty = rig.velocity;
-        newVelocty.x = horizontal * movementSpeed;
+        Vector2 newVelocity = rig.velocity;
+        newVelocity.x = horizontal * movementSpeed;
 
         if (isGrounded && jump && Time.time > nextJumpTime)
         {
             StartCoroutine(JumpEffect());
             nextJumpTime = Time.time + jumpCD;
-            newVelocty.y = jumpSpeed;
+            newVelocity.y = jumpSpeed;
             if (!magnetIsActive)
                 animator.Play("Jump", 0, 0);
         }
-        rig.velocity = newVelocty;
+        rig.velocity = newVelocity;
 
         if (horizontal > 0 && !facingRight)
         {
@@ -229,33 +229,33 @@ public class PlayerMovement : MonoBehaviour
             return;
         }
 
-        float hor = InputControl.me.GetFloat(ButtonName.Horizontal);
+        float horizontal = InputControl.me.GetFloat(ButtonName.Horizontal);
        
         float curVel = rig.velocity.x;
-        float wantedVel = hor * movementSpeed;
+        float wantedVel = horizontal * movementSpeed;
 
-        float ch = (wantedVel - curVel) / Time.fixedDeltaTime;
+        float force = (wantedVel - curVel) / Time.fixedDeltaTime;
 
-        if (hor != 0 && Mathf.Sign(wantedVel) == Mathf.Sign(curVel) && Mathf.Abs(curVel) > Mathf.Abs(wantedVel))
+        if (horizontal != 0 && Mathf.Sign(wantedVel) == Mathf.Sign(curVel) && Mathf.Abs(curVel) > Mathf.Abs(wantedVel))
         {
-            ch = 0;
+            force = 0;
         }
         else
         {
-            ch = Mathf.Sign(ch) * Mathf.Min(Mathf.Abs(ch), maxForce);
+            force = Mathf.Sign(force) * Mathf.Min(Mathf.Abs(force), maxForce);
         }
 
         
 
-        Vector2 newForce = Vector2.right * ch;
+        Vector2 newForce = Vector2.right * force;
 
         ApplyPushback(newForce);
 
-        if (hor > 0 && !facingRight)
+        if (horizontal > 0 && !facingRight)
         {
             Flip(true);
         }
-        else if (hor < 0 && facingRight)
+        else if (horizontal < 0 && facingRight)
         {
             Flip(false);
         }
@@ -626,8 +626,7 @@ public class PlayerMovement : MonoBehaviour
         resetCameraAfterFreezeTime = false;
         if (currentLine == null)
         {
-            LineRenderer line = Instantiate(linePrefab, Vector3.zero, Quaternion.identity).GetComponent<LineRenderer>();
-            currentLine = line;
+            currentLine = Instantiate(linePrefab, Vector3.zero, Quaternion.identity).GetComponent<LineRenderer>();
             currentLine.positionCount = 0;
             TimeFreezer.OnUnFreezeTime += StartLineMovement;
         }
