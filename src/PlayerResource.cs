@@ -21,7 +21,7 @@ public class PlayerResource
 
     private bool requireUIUpdate = true;
 
-    // unsed unless set true
+    // unused unless set true
     public bool requiresGrounded    = false;
     public bool useUnscaledTime     = false;
 

@@ -205,11 +205,11 @@ public class PlayerResources : MonoBehaviour
         }
         else if (resourceType == ResourceType.HP)
         {
-            CalcualteHPValues();
+            CalculateHPValues();
         }
         else if (resourceType == ResourceType.X1_HP)
         {
-            CalcualteX1HPValues();
+            CalculateX1HPValues();
         }
         else if (resourceType == ResourceType.X1_Shrink)
         {
@@ -251,7 +251,7 @@ public class PlayerResources : MonoBehaviour
         }
     }
 
-    private void CalcualteHPValues()
+    private void CalculateHPValues()
     {
         PlayerResource res  = resources[ResourceType.HP];
         float c             = res.current;
@@ -268,7 +268,7 @@ public class PlayerResources : MonoBehaviour
         res.SetValues(c, m, d, r, rcd);
     }
 
-    private void CalcualteX1HPValues()
+    private void CalculateX1HPValues()
     {
         PlayerResource res  = resources[ResourceType.X1_HP];
         float c             = res.current;

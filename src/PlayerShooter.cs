@@ -30,9 +30,7 @@ public class PlayerShooter : MonoBehaviour
 		{
 			this.objectPooler.AddPooledObject (shot, 20);
 			
-			Shot sh = shot.GetComponent <Shot>();
-			
-			this.objectPooler.AddPooledObjects (sh, 20);
+			this.objectPooler.AddPooledObjects (shot.GetComponent <Shot>(), 20);
 		}
 
 		this.SetShotUpgradeLevel ();
@@ -40,10 +38,8 @@ public class PlayerShooter : MonoBehaviour
 	
 	public void SetShotUpgradeLevel ()
 	{
-		int shotLevel = (PlayerCollectables.me != null) ? PlayerCollectables.me.GetNCollectables (CollectableType.ShotUpgrade) : 0;
-		
-		this.shotLevel = shotLevel;
-		this.shotIndex = this.objectPooler.GetIndex (this.shotPrefabs[shotLevel]);
+		this.shotLevel = (PlayerCollectables.me != null) ? PlayerCollectables.me.GetNCollectables (CollectableType.ShotUpgrade) : 0;
+		this.shotIndex = this.objectPooler.GetIndex (this.shotPrefabs[this.shotLevel]);
 	}
 	
 	public void ToggleShooting (bool _on)
@@ -55,8 +51,8 @@ public class PlayerShooter : MonoBehaviour
 	{
 		if (!this.hasLaserPistol || TimeFreezer.me.isFrozen || PlayerMovement.me.isFrozen) return;
 		
-		float pos_X = ((float) InputControl.me.GetFloat (ButtonName.Fire_X, false)) * Screen.width;
-		float pos_Y = ((float) InputControl.me.GetFloat (ButtonName.Fire_Y, false)) * Screen.height;
+		float pos_X = InputControl.me.GetFloat (ButtonName.Fire_X, false) * Screen.width;
+		float pos_Y = InputControl.me.GetFloat (ButtonName.Fire_Y, false) * Screen.height;
 		
 		if (SV.isMobile && pos_X == 0 && pos_Y == 0)
 		{

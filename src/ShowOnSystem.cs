@@ -12,27 +12,27 @@ public class ShowOnSystem : MonoBehaviour
     //
     private void Start()
     {
-        bool flag = true;
+        bool show = true;
         
         if ((this.systemToShow == SystemToShow.Mobile) && (SV.isMobile == false))
         {
-            flag = false;
+            show = false;
         }
         else
         {
             if ((this.systemToShow == SystemToShow.Standalone) && (SV.isMobile == true))
             {
-                flag = false;
+                show = false;
             }
             else
             {
                 if (this.systemToShow == SystemToShow.None)
                 {
-                    flag = false;
+                    show = false;
                 }
             }
         }
-        if (flag == false)
+        if (show == false)
         {
             base.gameObject.SetActive(false);
         }

@@ -43,26 +43,26 @@ public class SoundController : MonoBehaviour
         {
             return;
         }
-        GameObject obj = null;
+        GameObject audioObject = null;
         if (poolIndex < 0)
         {
-            obj = Instantiate(audioSpawnPrefab, pos, Quaternion.identity);
+            audioObject = Instantiate(audioSpawnPrefab, pos, Quaternion.identity);
         }
         else
         {
-            obj = objectPooler.GetPooledObject(poolIndex);
-            obj.transform.position = pos;
+            audioObject = objectPooler.GetPooledObject(poolIndex);
+            audioObject.transform.position = pos;
         }
         if (LevelController.me != null)
         {
-            obj.transform.SetParent(LevelController.me.transform);
+            audioObject.transform.SetParent(LevelController.me.transform);
         }
-        var component = obj.GetComponent<AudioSpawn>();
-        if (!component)
+        var audioSpawn = audioObject.GetComponent<AudioSpawn>();
+        if (!audioSpawn)
         {
             return;
         }
-        component.Initialize(clip, volume, pitch, randomize, loop);
+        audioSpawn.Initialize(clip, volume, pitch, randomize, loop);
     }
 
     public void PlayClickSound()
