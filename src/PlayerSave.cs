@@ -28,11 +28,11 @@ public class PlayerSave : PlayerSave_Ananas
 
         if (_saveType == "ananas" || _saveType == "beta")
         {
-            PlayerSave_Ananas temp = LoadByType<PlayerSave_Ananas>(_saveType, _useName);
+            PlayerSave_Ananas loadedSave = LoadByType<PlayerSave_Ananas>(_saveType, _useName);
 
-            if (temp != null)
+            if (loadedSave != null)
             {
-                res = temp.ConvertToPlayerSave();
+                res = loadedSave.ConvertToPlayerSave();
             }
         }
 
@@ -61,11 +61,11 @@ public class PlayerSave : PlayerSave_Ananas
         for (int i = versions.Count - 1; i >= 0; i--)
         {
             string v = versions[i];
-            PlayerSave temp = PlayerSave.Load(v, "Data");
+            PlayerSave loadedSave = PlayerSave.Load(v, "Data");
 
-            if (temp != null)
+            if (loadedSave != null)
             {
-                res = temp;
+                res = loadedSave;
                 break;
             }
             else

@@ -153,7 +153,7 @@ public class PlayerSave_Ananas : PlayerSave_Base
 
     public override bool Initialize()
     {
-        bool baseIgnore = base.Initialize();
+        bool isInitialized = base.Initialize();
 
         if (PlayerCollectables.me != null)
         {
@@ -216,7 +216,7 @@ public class PlayerSave_Ananas : PlayerSave_Base
 
         potatoMode = SV.potatoMode;
 
-        return baseIgnore;
+        return isInitialized;
     }
 
     public override PlayerSave ConvertToPlayerSave()

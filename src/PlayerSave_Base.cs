@@ -128,23 +128,23 @@ public class PlayerSave_Base
 		// Now return a combined array from salt + IV + encrypted data.
 		byte[] encryptedData = new byte[aes.Key.Length + aes.IV.Length + returnArray.Length];
 		
-		int sum = 0;
+		int offset = 0;
 		for (int i = 0; i < aes.Key.Length; i++)
 		{
-			encryptedData[sum] = aes.Key[i];
-			sum++;
+			encryptedData[offset] = aes.Key[i];
+			offset++;
 		}
 		
 		for (int i = 0; i < aes.IV.Length; i++)
 		{
-			encryptedData[sum] = aes.IV[i];
-			sum++;
+			encryptedData[offset] = aes.IV[i];
+			offset++;
 		}
 		
 		for (int i = 0; i < returnArray.Length; i++)
 		{
-			encryptedData[sum] = returnArray[i];
-			sum++;
+			encryptedData[offset] = returnArray[i];
+			offset++;
 		}
 			
 		return System.Convert.ToBase64String(encryptedData);
