@@ -17,7 +17,7 @@ public class UnlockBlock : MonoBehaviour
     {
         int index = (int)(blockType - 1);
         
-        if ((int)index > 10)
+        if (index > 10)
         {
             if (index == 14)
             {
@@ -29,7 +29,7 @@ public class UnlockBlock : MonoBehaviour
             }
         }
 
-        if ((int)blockType != 0 && UnlockController.me.HasUnlocked(blockType))
+        if (blockType != UnlockBlockType.None && UnlockController.me.HasUnlocked(blockType))
         {
             if (index >= unlockedPrefabs.Count || index < 0)
             {
