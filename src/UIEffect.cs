@@ -61,10 +61,9 @@ public class UIEffect : MonoBehaviour {
     public bool isPlayerHealthBar = false;
 
     /// <summary>
-    /// Index of the sprite currently shown in switchSprites; the loop counters below use their own
-    /// local i.
+    /// Index of the sprite currently shown in switchSprites.
     /// </summary>
-    private int i = 0;
+    private int spriteIndex = 0;
 
     private bool isText;
 
@@ -171,7 +170,7 @@ public class UIEffect : MonoBehaviour {
 
             for (int i = 0; i < switchSprites.Count; i++) {
 
-                if (this.i == i)
+                if (this.spriteIndex == i)
                 {
                     switchSprites[i].gameObject.SetActive(true);
                     // While a fade is active, the shown sprite is lerped from its own current
@@ -179,11 +178,7 @@ public class UIEffect : MonoBehaviour {
                     // fixed line.
                     if (fadeColor) {
                         Image curImage = switchSprites[i].GetComponent<Image>();
-                        Color currentTextColor = curImage.color;
-
-                        currentTextColor = Color.Lerp(curImage.color, targetColor, step);
-
-                        curImage.color = currentTextColor;
+                        curImage.color = Color.Lerp(curImage.color, targetColor, step);
                         
                         if (step > 1.0f) {
                             fadeColor = false;
@@ -196,12 +191,12 @@ public class UIEffect : MonoBehaviour {
             } 
             // The index resets when it passes the last sprite, so with four sprites it cycles 0, 1, 2, 3.
             // In once mode switching stops right after the last sprite has been shown.
-            this.i++;
-            if (this.i == switchSprites.Count && !switchSpritesOnce) {
-                this.i = 0;
+            this.spriteIndex++;
+            if (this.spriteIndex == switchSprites.Count && !switchSpritesOnce) {
+                this.spriteIndex = 0;
                 return;
 
-            } else if (this.i == switchSprites.Count) {
+            } else if (this.spriteIndex == switchSprites.Count) {
                 doSwitchSprites = false;
             } 
         }
