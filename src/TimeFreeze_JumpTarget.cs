@@ -113,7 +113,7 @@ public class TimeFreeze_JumpTarget : MonoBehaviour
     private void SetModel(int index)
     {
         isActive = CanTackleTarget(tackleTargetType);
-        isActive = isActive &= (index >= 0 && index < models.Count);
+        isActive &= (index >= 0 && index < models.Count);
         myColl.enabled = isActive;
         
         if (!isActive)
@@ -157,8 +157,7 @@ public class TimeFreeze_JumpTarget : MonoBehaviour
             return;
         }
 
-        Vector3 a = PlayerMovement.me.GetLastTacklePosition();
-        pathStatus = CalculatePath(a);
+        pathStatus = CalculatePath(PlayerMovement.me.GetLastTacklePosition());
         
         if (pathStatus == PathStatus.NotReachable)
         {
