@@ -1,5 +1,5 @@
 // Start screen, save and load, localization, level flow, stage select, tutorial messages, music and sound,
-// options: jobs 1, 2, 3, 4, 5, 14, 17 and 19 of JOBS.md, and the rules they rest on.
+// options, and the rules they rest on.
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -1,4 +1,4 @@
-// Jobs 6-10 and 18 (JOBS.md): player movement and platforms, time freeze and path flight, shooting,
+// Player movement and platforms, time freeze and path flight, shooting,
 // health and lives, collectables, input. Extra scene objects are built with the engine stand-in.
 using System.Collections.Generic;
 using UnityEngine;
@@ -78,7 +78,7 @@ public class PlayerTests : GameTest
     static List<Shot> ActiveShots() { return new List<Shot>(World.scene.GetComponentsInChildren<Shot>()); }
     static float Value(ResourceType type) { return PlayerResources.me.GetValue(type); }
 
-    // == JOB 6: movement ==
+    // == movement ==
     [Fact]
     public void Job06_PlayerRunsJumpsAndLands()
     {
@@ -168,7 +168,7 @@ public class PlayerTests : GameTest
         Assert.InRange(player.position.y, 0.9f, 1.1f);
     }
 
-    // == JOB 7: time freeze and path flight ==
+    // == time freeze and path flight ==
     [Fact]
     public void Job07_FreezeTimeDrawPathAndFlyHittingEnemies()
     {
@@ -336,7 +336,7 @@ public class PlayerTests : GameTest
         return target;
     }
 
-    // == JOB 8: shooting ==
+    // == shooting ==
     [Fact]
     public void Job08_FireShootsPooledShotThatHitsEnemyAndReturns()
     {
@@ -400,7 +400,7 @@ public class PlayerTests : GameTest
         Assert.True(incoming == null && other == null);
     }
 
-    // == JOB 9: health, death and lives ==
+    // == health, death and lives ==
     [Fact]
     public void Job09_DamageDeathLifeLostAndRespawn()
     {
@@ -474,7 +474,7 @@ public class PlayerTests : GameTest
         SV.isPaidVersion = false;
     }
 
-    // == JOB 10: collectables ==
+    // == collectables ==
     [Fact]
     public void Job10_CollectableTouchedByPlayerIsCollected()
     {
@@ -528,7 +528,7 @@ public class PlayerTests : GameTest
         Assert.False(UI_Messages.me.messageBox.activeInHierarchy);
     }
 
-    // == JOB 18: input ==
+    // == input ==
     [Fact]
     public void Job18_InputControlReportsPressThroughInputHelper()
     {

@@ -1,5 +1,5 @@
-// Jobs 11 (enemies), 12 (bosses and level scripts), 13 (puzzle elements), 15 (map), 16 (camera and screen
-// effects) and 20 (buildings): the objects a level would hold, built into a level scene before it wakes.
+// Enemies, bosses and level scripts, puzzle elements, map, camera and screen effects,
+// and buildings: the objects a level would hold, built into a level scene before it wakes.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -133,7 +133,7 @@ public class WorldTests : GameTest
 
     static float Music(MusicType type) => MusicFader.me.allSources[(int)type].volume;
 
-    // == JOB 11: ENEMIES ==
+    // == ENEMIES ==
     [Fact]
     public void Job11_SpawnerFormationSpawnsAndEnemyAreaWakesShooter()
     {
@@ -247,7 +247,7 @@ public class WorldTests : GameTest
         Assert.True(door.isOpen);
     }
 
-    // == JOB 12: BOSSES AND LEVEL SCRIPTS ==
+    // == BOSSES AND LEVEL SCRIPTS ==
     LC_Stage_1_Boss BossLevel() => Level<LC_Stage_1_Boss>((root, lc) =>
     {
         lc.door_entrance = Door(root, -2f, true);
@@ -313,7 +313,7 @@ public class WorldTests : GameTest
         Assert.False(lc.door_entrance.isOpen);
     }
 
-    // issue 7: a shot entering the trigger of LC_Stage_1_MiniBoss does not start its event, the player does
+    // a shot entering the trigger of LC_Stage_1_MiniBoss does not start its event, the player does
     [Fact]
     public void Job12_MiniBossEventStartsOnlyWhenThePlayerEnters()
     {
@@ -478,7 +478,7 @@ public class WorldTests : GameTest
         Assert.False(lc.randBrizzler[0].instaDeath.activeSelf);
     }
 
-    // == JOB 13: PUZZLE ELEMENTS ==
+    // == PUZZLE ELEMENTS ==
     static Switch_Pressure Pressure(GameObject parent, float x)
     {
         GameObject go = Box(Go("Switch", parent, x, 0.25f), 1f, 0.5f, true);
@@ -654,7 +654,7 @@ public class WorldTests : GameTest
         Assert.Equal(lives - 1f, PlayerResources.me.GetValue(ResourceType.Lives));
     }
 
-    // issue 7: KraftfeldType.Linear (formerly Lift), upright and turned to the right
+    // KraftfeldType.Linear, upright and turned to the right
     [Fact]
     public void Job13_LinearForceFieldPushesAlongItsUpAxis()
     {
@@ -672,7 +672,7 @@ public class WorldTests : GameTest
         Assert.Equal(0.5f, pushed.transform.position.y, 2);
     }
 
-    // issue 7: UnlockBlock.Initialize maps X1_Tackle to index 6; a shot at the grey box unlocks it after 3 s
+    // UnlockBlock.Initialize maps X1_Tackle to index 6; a shot at the grey box unlocks it after 3 s
     [Fact]
     public void Job13_X1TackleBlockShowsPreview6AndGreyBoxUnlocksIt()
     {
@@ -761,7 +761,7 @@ public class WorldTests : GameTest
         Assert.Equal(3f, PlayerCharacter.me.hp);
     }
 
-    // == JOB 15: MAP ==
+    // == MAP ==
     [Fact]
     public void Job15_MapFreezesTheGameShowsAreasAndDiscoversThem()
     {
@@ -820,7 +820,7 @@ public class WorldTests : GameTest
         Input.touches = new Touch[0];
     }
 
-    // == JOB 16: CAMERA AND SCREEN EFFECTS ==
+    // == CAMERA AND SCREEN EFFECTS ==
     [Fact]
     public void Job16_LevelIntroZoomsFadesShowsTextAndCameraFollowsMovesAndBlocks()
     {
@@ -925,7 +925,7 @@ public class WorldTests : GameTest
         Assert.Equal(0.5f, fill.myImage.fillAmount, 1);
     }
 
-    // == JOB 20: BUILDINGS ==
+    // == BUILDINGS ==
     [Fact]
     public void Job20_EnteringABuildingOpensItsPanel()
     {
