@@ -50,9 +50,8 @@ public static class World
     {
         foreach (SceneType type in Enum.GetValues(typeof(SceneType)))
         {
-            SceneType t = type;
-            if (t == SceneType.MainMenu) Engine.RegisterScene(t.ToString(), BuildMainMenu);
-            else if (t != SceneType.None) Engine.RegisterScene(t.ToString(), () => BuildLevel(t, NextScene(t)));
+            if (type == SceneType.MainMenu) Engine.RegisterScene(type.ToString(), BuildMainMenu);
+            else if (type != SceneType.None) Engine.RegisterScene(type.ToString(), () => BuildLevel(type, NextScene(type)));
         }
     }
 
