@@ -41,7 +41,7 @@ namespace UnityEngine
                 Type type = c.GetType();
                 Component n = type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, Type.EmptyTypes) != null
                     ? (Component)Activator.CreateInstance(type, true) : (Component)RuntimeHelpers.GetUninitializedObject(type);
-                go.components_Add(n);
+                go.Attach(n);
                 map[c] = n;
                 if (!(n is Transform)) Engine.Register(n);
             }

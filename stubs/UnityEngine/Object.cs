@@ -54,12 +54,12 @@ namespace UnityEngine
         public GameObject(string name, params Type[] components)
         {
             this.name = name;
-            components_Add(new Transform());
+            Attach(new Transform());
             Engine.objects.Add(this);
             foreach (Type t in components) AddComponent(t);
         }
         internal GameObject(string name, bool bare) { this.name = name; Engine.objects.Add(this); }
-        internal void components_Add(Component c) { c.gameObject = this; components.Add(c); }
+        internal void Attach(Component c) { c.gameObject = this; components.Add(c); }
 
         public Transform transform => (Transform)components[0];
         public bool activeSelf => activeSelfFlag;
@@ -78,7 +78,7 @@ namespace UnityEngine
             if (type == typeof(Transform)) return transform;
             Component c = (Component)Activator.CreateInstance(type, true);
             if (c is RectTransform rt) { rt.ReplaceOf(transform); components[0] = rt; rt.gameObject = this; return rt; }
-            components_Add(c);
+            Attach(c);
             Engine.Register(c);
             Engine.Refresh(this, false);
             return c;
