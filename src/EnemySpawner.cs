@@ -263,7 +263,7 @@ public class EnemySpawner : MonoBehaviour
 			Enemy_Sleeper es = newEnemy.GetComponent<Enemy_Sleeper>();
 			if (es != null)
 			{
-				es.Deativate();
+				es.Deactivate();
 				es.enabled = false;
 			}
 		

@@ -25,7 +25,7 @@ public class Enemy_Sleeper : MonoBehaviour
         }
     }
 
-    public void Deativate()
+    public void Deactivate()
     {
         if(isSleeping)
         {

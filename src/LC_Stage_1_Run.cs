@@ -12,7 +12,7 @@ public class LC_Stage_1_Run : LevelController
     {
         if (levelIsStarted)
         {
-            SV.KillPlayerIfOfScreen(100f, 100f, 1000f, 100f);
+            SV.KillPlayerIfOffScreen(100f, 100f, 1000f, 100f);
         }
     }
 

@@ -19,8 +19,8 @@ public class MovingPlatform : MonoBehaviour
     /// <summary>
     /// Registerable function that is called when the platform reaches a waypoint
     /// </summary>
-    public delegate void ReachWaypoingAction();
-	public event ReachWaypoingAction OnReachWaypoint;
+    public delegate void ReachWaypointAction();
+	public event ReachWaypointAction OnReachWaypoint;
 
     // General platform properties
     public List<GameObject> wayPoints = new List<GameObject>();

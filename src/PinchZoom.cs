@@ -76,7 +76,7 @@ public class PinchZoom : MonoBehaviour
 		{
 			// ... change the orthographic size based on the change in distance between the touches.
 			float newSizeWoLims = this.myCam.orthographicSize + speed * orthoZoomSpeed;
-			float newSize = Mathf.Clamp (newSizeWoLims, 4, this.maxFieldOfView);
+			float newSize = Mathf.Clamp (newSizeWoLims, this.minFieldOfView, this.maxFieldOfView);
 			
 			this.myCam.orthographicSize = newSize;
 			
@@ -91,7 +91,7 @@ public class PinchZoom : MonoBehaviour
 		{
 			// Otherwise change the field of view based on the change in distance between the touches.
 			float newSize = this.myCam.fieldOfView + speed * perspectiveZoomSpeed;
-			newSize = Mathf.Clamp(newSize, 1, this.maxFieldOfView);
+			newSize = Mathf.Clamp(newSize, this.minFieldOfView, this.maxFieldOfView);
 			
 			this.myCam.fieldOfView = newSize;
 

@@ -6,7 +6,7 @@ using UnityEngine;
 [System.Serializable]
 public class PlayerSave_Base
 {
-	private const int saltSize = 32;
+	private const int keySize = 32;
 	private const int ivSize = 16;
 	
 	// == PROPERTIES ==
@@ -108,7 +108,7 @@ public class PlayerSave_Base
 	/// <see href="https://stackoverflow.com/questions/165808/simple-two-way-encryption-for-c-sharp" />
 	public static string Encrypt (string plainText)
 	{
-		var aes = (Rijndael)Rijndael.Create();
+		var aes = Rijndael.Create();
 		
 		byte[] returnArray;
 		
@@ -125,7 +125,7 @@ public class PlayerSave_Base
 			}
 		}
 		
-		// Now return a combined array from salt + IV + encrypted data.
+		// Now return a combined array from key + IV + encrypted data.
 		byte[] encryptedData = new byte[aes.Key.Length + aes.IV.Length + returnArray.Length];
 		
 		int offset = 0;
@@ -161,19 +161,19 @@ public class PlayerSave_Base
 		
 		// First of all, breakdown the encrypted message.
 		byte[] encryptedData = System.Convert.FromBase64String(encrypted);
-		byte[] key = new byte[saltSize];
+		byte[] key = new byte[keySize];
 		byte[] iv = new byte[ivSize];
-		byte[] encryptedValue = new byte[encryptedData.Length - saltSize - ivSize];
+		byte[] encryptedValue = new byte[encryptedData.Length - keySize - ivSize];
 		for (int i = 0; i < encryptedData.Length; i++)
 		{
-			if (i < saltSize)
+			if (i < keySize)
 				key[i] = encryptedData[i];
 			
-			else if (i < saltSize + ivSize)
-				iv[i - saltSize] = encryptedData[i];
+			else if (i < keySize + ivSize)
+				iv[i - keySize] = encryptedData[i];
 			
 			else
-				encryptedValue[i - saltSize - ivSize] = encryptedData[i];
+				encryptedValue[i - keySize - ivSize] = encryptedData[i];
 		}
 		
 		using (Rijndael aes = Rijndael.Create())

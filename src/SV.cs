@@ -49,7 +49,7 @@ public static class SV
     }
 
     // Margins in pixels beyond the screen's edges
-    public static void KillPlayerIfOfScreen(float left, float right, float top, float bottom)
+    public static void KillPlayerIfOffScreen(float left, float right, float top, float bottom)
     {
         Vector3 p = Camera.main.WorldToScreenPoint(PlayerCharacter.me.transform.position);
         if (p.x < -left || p.x > Screen.width + right || p.y > Screen.height + top || p.y < -bottom)
