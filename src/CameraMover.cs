@@ -271,7 +271,7 @@ public class CameraMover : MonoBehaviour
 			position.z = -camZOffset;
 		}
 
-		//Istant
+		//Instant
 		if (_duration == 0)
 		{
 			//moving

@@ -100,7 +100,7 @@ public class LevelController : MonoBehaviour {
 		// add visited level to player's history (even when it's loaded via dev commands
 		PlayerSaveHandler.me.AddVisitedScene(this.sceneType);
 
-		// for dev commands: after teleportiinng the player gets saved
+		// for dev commands: after teleporting the player gets saved
 		PlayerSaveHandler.me.SaveGame(0f);
 
 		// stuff that is start after level introduction

@@ -173,7 +173,7 @@ public class MovingPlatform : MonoBehaviour
     /// <summary>
     /// Add a list of waypoints to the platform's way points list
     /// </summary>
-    /// <param name="WPs">Qaypoints to add</param>
+    /// <param name="WPs">Waypoints to add</param>
     public void AddWaypoints(List<Vector3> WPs)
     {
         if (alreadyDropped)
@@ -206,7 +206,7 @@ public class MovingPlatform : MonoBehaviour
     }
 
     /// <summary>
-    /// Chooses the next waypoint. Resets all relevant veriables
+    /// Chooses the next waypoint. Resets all relevant variables
     /// </summary>
     private void SetNextWP()
     {

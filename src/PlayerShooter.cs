@@ -78,7 +78,7 @@ public class PlayerShooter : MonoBehaviour
 			return;
 		}
 		
-		Vector2 screenPosition = (Vector2)Camera.main.WorldToScreenPoint (transform.position);
+		Vector2 screenPosition = Camera.main.WorldToScreenPoint (transform.position);
         Vector2 pos = new Vector2 (pos_X - screenPosition.x, pos_Y - screenPosition.y);
 		
 		if (pos == Vector2.zero) pos = Vector2.right;
